@@ -142,7 +142,7 @@ namespace ChatAPI {
                 var list = m_conversation.GetList();
                 if (list.Count > 0) {
                     var last = list[list.Count - 1];
-                    if (last.Direction == MessageDirection.Incoming) {
+                    if (last.Direction == ChatMessage.TypeDirection.IN) {
                         DataStorage.UpdateRecentChat(last);
                     }
                 }

@@ -315,6 +315,8 @@ namespace welsalor
             SuspendLayout();
 
             var conversation = Contact.GetConversation();
+            // Entering first lets the contact's unread chats join the list shown below.
+            Contact.EnterConversation();
             var chatList = conversation.GetList();
 
             // Only entries past the current count are appended, which assumes the conversation
@@ -334,7 +336,6 @@ namespace welsalor
 
             // This handler is static, so only the conversation prepared last gets upload progress.
             ChatMessage.OnProgress = ChatProgress;
-            Contact.EnterConversation();
 
             ResumeLayout();
             Win32Native.ResumeDrawing(this);

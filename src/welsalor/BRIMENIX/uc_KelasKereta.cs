@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using ChatAPI.DataStorage;
+using static ChatAPI.DataStorage;
 using ChatAPI.Connector.BRIMENIX;
 
 namespace welsalor.BRIMENIX

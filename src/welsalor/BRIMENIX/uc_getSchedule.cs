@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ChatAPI;
 using ChatAPI.Connector;
-using ChatAPI.DataStorage;
+using static ChatAPI.DataStorage;
 
 namespace welsalor.BRIMENIX
 {
