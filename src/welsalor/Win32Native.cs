@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Forms;
+
+namespace welsalor
+{
+    /// <summary>
+    /// Window helpers done with what WinForms itself offers, so they also work where user32 is
+    /// missing (Mono).
+    /// </summary>
+    static class Win32Native
+    {
+        public static void SuspendDrawing(Control control)
+        {
+            control.SuspendLayout();
+        }
+
+        public static void ResumeDrawing(Control control)
+        {
+            control.ResumeLayout();
+            control.Invalidate(true);
+        }
+
+        /// <summary>
+        /// Lines as shown, wrapped lines included; 1 for an empty box. Counted from the first
+        /// line's number, which is 0 on Windows and 1 under Mono.
+        /// </summary>
+        public static int LineCount(TextBox textBox)
+        {
+            return textBox.GetLineFromCharIndex(textBox.TextLength) - textBox.GetLineFromCharIndex(0) + 1;
+        }
+
+        /// <summary>
+        /// True when the form is the application's active window.
+        /// </summary>
+        public static bool IsTopMost(Form form)
+        {
+            return Form.ActiveForm == form;
+        }
+
+        /// <summary>
+        /// Blinks the title a few times, stopping as soon as the form is activated.
+        /// </summary>
+        public static void Flash(Form form)
+        {
+            string title = form.Text;
+            int count = 0;
+            var timer = new Timer { Interval = 500 };
+            EventHandler stop = null;
+            stop = delegate
+            {
+                timer.Dispose();
+                form.Activated -= stop;
+                form.Text = title;
+            };
+            timer.Tick += delegate
+            {
+                if (++count > 6 || form.IsDisposed)
+                    stop(null, EventArgs.Empty);
+                else
+                    form.Text = count % 2 == 1 ? "* " + title : title;
+            };
+            form.Activated += stop;
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Shows a hidden or minimized window again in its normal state.
+        /// </summary>
+        public static void RestoreWindow(Form form)
+        {
+            form.Show();
+            if (form.WindowState == FormWindowState.Minimized)
+                form.WindowState = FormWindowState.Normal;
+        }
+    }
+}

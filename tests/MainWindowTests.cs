@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using ChatAPI;
+using welsalor;
+using Xunit;
+
+namespace Tests
+{
+    public class MainWindowTests
+    {
+        [Fact]
+        public void ActivationRefusesEmptyNumberAndEmptyCode()
+        {
+            var said = new List<string>();
+            var show = Popup.Show;
+            Popup.Show = (text, icon) => said.Add(text);
+            try
+            {
+                using (var form = new ActivationForm())
+                {
+                    form.Show();
+                    form.btnRequestCode.PerformClick();
+                    form.tbNumber.Text = "6281234567";
+                    form.btnSubmit.PerformClick();
+
+                    Assert.Equal(new[] { "Nomor HP harus diisi", "Kode aktivasi harus diisi" }, said);
+                    // Neither click reached the server, so the buttons were never disabled.
+                    Assert.True(form.btnRequestCode.Enabled && form.btnSubmit.Enabled);
+                }
+            }
+            finally
+            {
+                Popup.Show = show;
+            }
+        }
+    }
+}
