@@ -37,17 +37,21 @@ namespace ChatAPI
         {
             CurrentConversation = this;
 
+            // Oldest first, so the chats join in the order they came.
             ChatMessageDB unread = DataStorage.UnprocessedIncomingChat;
-            for (int i = unread.Count; --i >= 0; )
+            for (int i = 0; i < unread.Count; )
             {
-                if (unread[i].Contact.ID == Parent.ID)
+                if (unread[i].Contact.ID != Parent.ID)
                 {
-                    ChatMessage chat = unread[i];
-                    unread.RemoveAt(i);
-                    m_chats.Add(chat);
-                    if (!Parent.IsServerPOS)
-                        new ChatStatus(Notification.CHAT_READ, chat.MessageId).TransmitTo(Parent);
+                    i++;
+                    continue;
                 }
+
+                ChatMessage chat = unread[i];
+                unread.RemoveAt(i);
+                m_chats.Add(chat);
+                if (!Parent.IsServerPOS)
+                    new ChatStatus(Notification.CHAT_READ, chat.MessageId).TransmitTo(Parent);
             }
 
             ChatStatusDB statuses = DataStorage.UnprocessedIncomingChatStatus;

@@ -355,7 +355,7 @@ namespace ChatAPI
 
         /// <summary>
         /// Answered CHAT_DELIVERED; the chat goes to its conversation when that is on screen, else
-        /// to the unread list.
+        /// to the unread list. A blocked contact's chat is dropped unanswered.
         /// </summary>
         private static void ReceiveChat(Deserializer buf)
         {
@@ -370,6 +370,8 @@ namespace ChatAPI
                 return;
 
             Contact contact = DataStorage.AddContactAuto(from);
+            if (contact.IsBlocked)
+                return;
             ChatMessage chat = new ChatMessage(contact, (ChatMessage.TypeChat)type, messageId, message, attachment, time,
                                                Notification.CHAT_DELIVERED, ChatMessage.TypeDirection.IN);
             new ChatStatus(Notification.CHAT_DELIVERED, messageId).TransmitTo(contact);

@@ -44,7 +44,7 @@ namespace welsalor
             AutoScroll = true;
             WrapContents = false;
             BorderStyle = BorderStyle.None;
-            FlowDirection = FlowDirection.BottomUp;
+            FlowDirection = FlowDirection.TopDown;
 
             m_all = new List<ChatNode.NodeProperties>();
         }
@@ -127,8 +127,7 @@ namespace welsalor
 
             while (m_hiddenCount > 0 && height < heightMax)
             {
-                // In a BottomUp flow each added control goes above the previous one, so taking the
-                // next older entry puts it on top.
+                // Each older entry goes to child index 0, the top of the TopDown flow.
                 var n = m_all[--m_hiddenCount];
                 var item = n.Node;
 
@@ -148,13 +147,16 @@ namespace welsalor
                 }
 
                 Controls.Add(item);
+                Controls.SetChildIndex(item, 0);
                 height += item.Height;
             }
 
             ResumeLayout();
 
-            // Must run after ResumeLayout so Maximum already includes the new rows.
-            vscroll.Value = vscroll.Maximum - distanceFromBottom;
+            // Must run after ResumeLayout so Maximum already includes the new rows. The bottom is
+            // Maximum - LargeChange + 1, and without a scroll bar there is nothing to set.
+            if (vscroll.Visible)
+                vscroll.Value = Math.Min(vscroll.Maximum - distanceFromBottom, vscroll.Maximum - vscroll.LargeChange + 1);
             PerformLayout();
         }
 
@@ -401,12 +403,12 @@ namespace welsalor
             item.UpdateLayout();
             UpdateLocation(n);
             
+            // The last child is the bottom of the TopDown flow, where the newest message belongs.
             Controls.Add(item);
-            // Child index 0 is the bottom of a BottomUp flow, where the newest message belongs.
-            Controls.SetChildIndex(item, 0);
             
             ResumeLayout();
-            VerticalScroll.Value = VerticalScroll.Maximum;
+            if (VerticalScroll.Visible)
+                VerticalScroll.Value = VerticalScroll.Maximum - VerticalScroll.LargeChange + 1;
             PerformLayout();
             Win32Native.ResumeDrawing(this);
             Refresh();

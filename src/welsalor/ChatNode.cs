@@ -490,6 +490,12 @@ namespace welsalor
 			
 			ToolStripItemCollection mi = m_menuChat.Items;
 			
+			ChatMessage chatm = chat.m_prop.Chat;
+			mi[3].Enabled = (chatm.Direction == ChatMessage.TypeDirection.OUT &&
+			                (chatm.Status == Notification.CHAT_PENDING ||
+			                chatm.Status == Notification.CHAT_SENT ||
+			                chatm.Status == Notification.CHAT_DELIVERED));
+			
 			if (chat.HasAttachment) {
 				Rectangle recAtt = chat.m_recAttachment;
 				if (recAtt.Contains(pr)) {
@@ -506,12 +512,6 @@ namespace welsalor
 			mi[0].Visible = true;
 			mi[1].Visible = false;
 			mi[2].Visible = false;
-			
-			ChatMessage chatm = chat.m_prop.Chat;
-			mi[3].Enabled = (chatm.Direction == ChatMessage.TypeDirection.OUT &&
-			                (chatm.Status == Notification.CHAT_PENDING ||
-			                chatm.Status == Notification.CHAT_SENT ||
-			                chatm.Status == Notification.CHAT_DELIVERED));
 		}
 		
 		protected override void OnMouseClick(MouseEventArgs e)

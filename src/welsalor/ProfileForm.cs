@@ -237,13 +237,15 @@ namespace welsalor
 			// hidden.
 			if (CurrentContact != ChatAPI.DataStorage.Owner) return;
 
-			CropPictureForm frm = new CropPictureForm();
-			if (frm.ShowDialog() == DialogResult.OK)
+			using (CropPictureForm frm = new CropPictureForm())
 			{
-				CurrentContact.DP = new ImageData(frm.Result);
-				pBoxProfile.Image = CurrentContact.DP.Image;
+				if (frm.ShowDialog() == DialogResult.OK)
+				{
+					CurrentContact.DP = new ImageData(frm.Result);
+					pBoxProfile.Image = CurrentContact.DP.Image;
 
-				updateDP = true;
+					updateDP = true;
+				}
 			}
 		}
 

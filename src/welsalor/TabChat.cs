@@ -804,8 +804,8 @@ namespace welsalor
         void ViewOwnerProfile()
         {
             ProfileForm.CurrentContact = ChatAPI.DataStorage.Owner;
-            var f = new ProfileForm();
-            f.ShowDialog();
+            using (var f = new ProfileForm())
+                f.ShowDialog();
             RefreshDataOwner();
         }
 
@@ -905,8 +905,8 @@ namespace welsalor
         private void mnViewProfile_Click(object sender, EventArgs e)
         {            
             ProfileForm.CurrentContact = GetContactClick(sender);
-            var f = new ProfileForm();
-            f.ShowDialog();
+            using (var f = new ProfileForm())
+                f.ShowDialog();
             RefreshListChat();
         }
 
@@ -1265,17 +1265,20 @@ namespace welsalor
 
         private void mnAddContact_Click(object sender, EventArgs e)
         {
-            (new AddContactForm()).ShowDialog();
+            using (var f = new AddContactForm())
+                f.ShowDialog();
         }
 
         private void mnBroadcast_Click(object sender, EventArgs e)
         {
-            (new BroadcastForm()).ShowDialog();
+            using (var f = new BroadcastForm())
+                f.ShowDialog();
         }
 
         private void mnSetting_Click(object sender, EventArgs e)
         {
-            (new welsalor.Themes.SettingForm()).ShowDialog();
+            using (var f = new welsalor.Themes.SettingForm())
+                f.ShowDialog();
         }
 
         private void mnExit_Click(object sender, EventArgs e)

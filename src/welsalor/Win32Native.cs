@@ -9,14 +9,18 @@ namespace welsalor
     /// </summary>
     static class Win32Native
     {
+        /// <summary>
+        /// WinForms has no way to hold a window's painting, and layout must go on in between
+        /// (callers read the scroll range after adding rows): what is pending is painted now, so
+        /// the changes up to ResumeDrawing are drawn at once there.
+        /// </summary>
         public static void SuspendDrawing(Control control)
         {
-            control.SuspendLayout();
+            control.Update();
         }
 
         public static void ResumeDrawing(Control control)
         {
-            control.ResumeLayout();
             control.Invalidate(true);
         }
 

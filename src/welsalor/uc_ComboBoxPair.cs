@@ -29,10 +29,20 @@ namespace welsalor
             Invalidate();
         }
 
+        /// <summary>
+        /// Mono sizes a drop-down of up to MaxDropDownItems by ItemHeight, not by the measured
+        /// items, so ItemHeight carries the item height.
+        /// </summary>
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            ItemHeight = Font.Height + 6;
+        }
+
         protected override void OnMeasureItem(MeasureItemEventArgs e)
         {
             base.OnMeasureItem(e);
-            e.ItemHeight = Font.Height + 6;
+            e.ItemHeight = ItemHeight;
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)

@@ -46,8 +46,8 @@ namespace welsalor
             TrxPinForm p = new TrxPinForm();
             if (p.ShowDialog(form) == DialogResult.OK)
             {
-                form.ShowProgress(null, 18000, "Pendaftaran sedang diproses, hasilnya dikirim melalui Chat Manual");
                 form.ContactServer.RegisterDownline(tbName.Text.Trim(), tbHp.Text.Trim(), tbAddress.Text.Trim(), tbPostalCode.Text.Trim(), p.Password);
+                Popup.Info("Pendaftaran " + tbName.Text.Trim() + " telah dikirim, jawaban akan masuk melalui Chat");
             }
         }
 

@@ -363,7 +363,8 @@ namespace ChatServer
             foreach (string hp in agent.Downlines)
             {
                 Agent d = m_state.Agents[posId + "/" + hp];
-                f.Add(d.Kode + " - " + d.Nama + " - " + d.Hp + " - " + (d.Aktif ? "Aktif" : "Nonaktif"));
+                // The status before the name, so a narrow list column still shows it.
+                f.Add(d.Kode + " - " + (d.Aktif ? "Aktif" : "Nonaktif") + " - " + d.Nama + " - " + d.Hp);
                 f.Add(d.Saldo.ToString());
             }
             return Util.CommonJoin(f.ToArray());

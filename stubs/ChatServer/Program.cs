@@ -285,7 +285,7 @@ namespace ChatServer
         /// <summary>
         /// Type 0 asks for a code, which goes to this program's output (the SMS gateway's
         /// stand-in); type 1 submits it and gets a new key, or an empty one when the code is not
-        /// the last one made for that ID.
+        /// the last one made for that ID. A new user starts with a default status.
         /// </summary>
         private void Activation(Session session, Deserializer buf)
         {
@@ -314,6 +314,9 @@ namespace ChatServer
                 m_random.NextBytes(key);
                 user.Keys.Add(key);
                 user.Code = null;
+                // A user with a status counts as active, so broadcasts reach a new user too.
+                if (string.IsNullOrEmpty(user.Status))
+                    user.Status = "Tersedia";
             }
 
             NSerializer reply = new NSerializer(TypeHeader.ACTIVATION);
