@@ -28,6 +28,32 @@ namespace Tests
             Server.Start(Port, null);
         }
 
+        internal static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// The code the server printed for the ID, the SMS stand-in.
+        /// </summary>
+        internal string CodeFor(string id)
+        {
+            string code = null;
+            WaitFor(() => (code = Regex.Match(Output.ToString(), "code for " + id + ": (\\d{6})").Groups[1].Value).Length == 6);
+            return code;
+        }
+
+        internal void Activate(string id)
+        {
+            bool activated = false;
+            DataStorage.OnActivation = ok => activated = ok;
+            DataStorage.ActivationRequestCode(id, delegate { });
+            DataStorage.ActivationSubmitCode(id, CodeFor(id), delegate { });
+            WaitFor(() => activated);
+        }
+
         public void Dispose()
         {
             Network.Close();
@@ -40,7 +66,17 @@ namespace Tests
     /// ChatAPI's own code against the stand-in server on loopback. DataStorage holds one user a
     /// process: a second user talks on the wire directly.
     /// </summary>
-    public class ServerTests : IClassFixture<ServerFixture>
+    /// <summary>
+    /// Every test that talks to the server is in this collection, so one server serves them all
+    /// and none is started again after it stops (Network would log the last owner in again).
+    /// </summary>
+    [CollectionDefinition("Server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+
+    [Collection("Server")]
+    public class ServerTests
     {
         private readonly ServerFixture m_fixture;
 
@@ -51,43 +87,17 @@ namespace Tests
             DataStorage.Initialize(Path.Combine(root, "private"), Path.Combine(root, "public"));
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(50);
-            Assert.True(condition());
-        }
-
-        /// <summary>
-        /// The code the server printed for the ID, the SMS stand-in.
-        /// </summary>
-        private string CodeFor(string id)
-        {
-            string code = null;
-            WaitFor(() => (code = Regex.Match(m_fixture.Output.ToString(), "code for " + id + ": (\\d{6})").Groups[1].Value).Length == 6);
-            return code;
-        }
-
-        private void Activate(string id)
-        {
-            bool activated = false;
-            DataStorage.OnActivation = ok => activated = ok;
-            DataStorage.ActivationRequestCode(id, delegate { });
-            DataStorage.ActivationSubmitCode(id, CodeFor(id), delegate { });
-            WaitFor(() => activated);
-        }
-
         /// <summary>
         /// A second user, activated and logged in on its own connection.
         /// </summary>
-        private class Wire : IDisposable
+        internal class Wire : IDisposable
         {
             private readonly TcpClient m_client = new TcpClient("127.0.0.1", ServerFixture.Port) { ReceiveTimeout = 10000 };
 
-            public Wire(ServerTests test, string id)
+            public Wire(ServerFixture server, string id)
             {
                 Send(TypeHeader.ACTIVATION, id, (byte)0);
-                Send(TypeHeader.ACTIVATION, id, (byte)1, test.CodeFor(id));
+                Send(TypeHeader.ACTIVATION, id, (byte)1, server.CodeFor(id));
                 byte[] key = null;
                 Read(TypeHeader.ACTIVATION).Extract(ref key);
 
@@ -142,27 +152,27 @@ namespace Tests
             bool? activated = null;
             DataStorage.OnActivation = ok => activated = ok;
             DataStorage.ActivationRequestCode("6281300000001", delegate { });
-            string code = CodeFor("6281300000001");
+            string code = m_fixture.CodeFor("6281300000001");
             DataStorage.ActivationSubmitCode("6281300000001", code == "000000" ? "111111" : "000000", delegate { });
-            WaitFor(() => activated == false);
+            ServerFixture.WaitFor(() => activated == false);
             Assert.Null(DataStorage.Owner);
 
             DataStorage.ActivationSubmitCode("6281300000001", code, delegate { });
-            WaitFor(() => activated == true);
+            ServerFixture.WaitFor(() => activated == true);
             Assert.Equal("6281300000001", DataStorage.Owner.ID);
 
             // Logged in: the server now answers the contacts' last activity; a POS is always on.
             Contact pos = new Contact("pulsa_server");
             DataStorage.AddContact(pos);
             Network.RequestFriendsLastActivity();
-            WaitFor(() => pos.IsOnline(DateTime.Now));
+            ServerFixture.WaitFor(() => pos.IsOnline(DateTime.Now));
         }
 
         [Fact]
         public void ChatGoesBothWaysWithItsStatuses()
         {
-            Activate("6281300000002");
-            using (Wire other = new Wire(this, "6281300000003"))
+            m_fixture.Activate("6281300000002");
+            using (Wire other = new Wire(m_fixture, "6281300000003"))
             {
                 Conversation conversation = DataStorage.AddContactAuto("6281300000003").GetConversation();
                 conversation.Enter();
@@ -175,16 +185,16 @@ namespace Tests
                 byte type = 1;
                 Assert.True(chat.Extract(ref from) && chat.Extract(ref messageId) && chat.Extract(ref type) && chat.Extract(ref message));
                 Assert.Equal(("6281300000002", id, "halo"), (from, messageId, message));
-                WaitFor(() => status() == Notification.CHAT_SENT);
+                ServerFixture.WaitFor(() => status() == Notification.CHAT_SENT);
 
                 other.Send(TypeHeader.NOTIFICATION, (byte)Notification.CHAT_DELIVERED, from, id);
-                WaitFor(() => status() == Notification.CHAT_DELIVERED);
+                ServerFixture.WaitFor(() => status() == Notification.CHAT_DELIVERED);
                 other.Send(TypeHeader.NOTIFICATION, (byte)Notification.CHAT_READ, from, id);
-                WaitFor(() => status() == Notification.CHAT_READ);
+                ServerFixture.WaitFor(() => status() == Notification.CHAT_READ);
 
                 // Back the other way: it lands in the conversation on screen, answered delivered.
                 other.Send(TypeHeader.CHAT, from, 42, (byte)0, "hai juga", string.Empty, Util.EmptyBytes);
-                WaitFor(() => conversation.GetList().Any(c => c.Message == "hai juga" && c.Direction == ChatMessage.TypeDirection.IN));
+                ServerFixture.WaitFor(() => conversation.GetList().Any(c => c.Message == "hai juga" && c.Direction == ChatMessage.TypeDirection.IN));
                 Deserializer delivered = other.Read(TypeHeader.NOTIFICATION, Notification.CHAT_DELIVERED);
                 Assert.True(delivered.Extract(ref from) && delivered.Extract(ref messageId));
                 Assert.Equal(("6281300000002", 42), (from, messageId));
@@ -194,7 +204,7 @@ namespace Tests
         [Fact]
         public void PosPurchaseIsRefusedOnAWrongPinThenPaidFromTheSaldo()
         {
-            Activate("6281300000004");
+            m_fixture.Activate("6281300000004");
             Contact pos = new Contact("pulsa_server");
             DataStorage.AddContact(pos);
             Product[] products = null;
@@ -206,23 +216,23 @@ namespace Tests
             Contact.OnAgenInfo = (c, a) => { if (c.Equals(pos)) agen = a; };
 
             pos.GetProduct();
-            WaitFor(() => products != null);
+            ServerFixture.WaitFor(() => products != null);
             Assert.All(TypeProduct.Prepaid.Concat(TypeProduct.Postpaid).Concat(TypeProduct.Ticket),
                        t => Assert.Contains(products, p => p.Category == t.Category));
             Product pulsa = products.Single(p => p.Code == "S10");
 
             pos.Trx(new TrxData(DateTime.Now) { TrxId = 1, Destination = "08123456789" }, pulsa.Code, "9999", string.Empty);
-            WaitFor(() => result != null);
+            ServerFixture.WaitFor(() => result != null);
             Assert.Equal(2, result.TrxStatus);
 
             result = null;
             pos.Trx(new TrxData(DateTime.Now) { TrxId = 2, Destination = "08123456789" }, pulsa.Code, Server.DefaultPin, string.Empty);
-            WaitFor(() => result != null);
+            ServerFixture.WaitFor(() => result != null);
             Assert.Equal((2L, 0, pulsa.Price), (result.TrxId, result.TrxStatus, result.Price));
             Assert.Contains("08123456789", result.HtmlStruk);
 
             pos.AgenInfo();
-            WaitFor(() => agen != null);
+            ServerFixture.WaitFor(() => agen != null);
             Assert.Equal(Server.DefaultSaldo - pulsa.Price, agen.Saldo);
         }
     }

@@ -458,8 +458,11 @@ namespace welsalor
 		
 		private static void MenuViewFileinWindowsExplorer_Click(Object sender, EventArgs e) {
 			ChatNode chat = GetItem(sender);
+			// As in OpenAttachment, a system with no explorer.exe does nothing.
 			if (chat.HasAttachment)
-				Process.Start("explorer.exe", "/select, \"" + chat.m_prop.Chat.Attachment.FileName + "\"");
+				try {
+					Process.Start("explorer.exe", "/select, \"" + chat.m_prop.Chat.Attachment.FileName + "\"");
+				} catch {}
 		}
 		
 		private static void OpenAttachment(ChatNode chat) {
