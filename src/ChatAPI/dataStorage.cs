@@ -457,6 +457,8 @@ namespace ChatAPI
                 Directory.CreateDirectory(publicDataDir);
 
             m_rootContactDB = Path.Combine(privateDataDir, "contacts");
+            // The feed is loaded on first use from the folder set here.
+            m_feed = null;
             Setting = new SettingDB(Path.Combine(privateDataDir, "setting"));
             // Created before LoadOwner and LoadAllContactsInfo, which read it for each contact's
             // IsBlocked flag.

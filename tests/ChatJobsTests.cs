@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ChatAPI;
+using static ChatAPI.Notification;
+using static ChatAPI.TypeHeader;
+using welsalor;
+using Xunit;
+
+namespace Tests
+{
+    // Chat jobs in the main window: the owner logged in to the server, the other user on the wire.
+    [Collection("Server")]
+    public class ChatJobsTests : IDisposable
+    {
+        const string Id = "62814000000";
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        readonly ServerFixture m_fixture;
+        readonly List<string> m_shown = new List<string>();
+        readonly Action<string, MessageBoxIcon> m_oldShow = Popup.Show;
+        MainForm m_form;
+
+        public ChatJobsTests(ServerFixture fixture)
+        {
+            m_fixture = fixture;
+            string root = Path.Combine(Path.GetTempPath(), "welsalor-jobs-" + Guid.NewGuid().ToString("N"));
+            DataStorage.Initialize(Path.Combine(root, "private"), Path.Combine(root, "public"));
+            Popup.Show = (text, icon) => m_shown.Add(text);
+        }
+
+        public void Dispose()
+        {
+            DataStorage.OnFeed = null;
+            DataStorage.OnLastActivity = null;
+            DataStorage.OnUnprocessedIncomingChat = null;
+            ChatMessage.OnProgress = null;
+            Conversation.CurrentConversation = null;
+            // Runs what the network thread still handed the window, so that thread goes on.
+            Application.DoEvents();
+            m_form?.Dispose();
+            MainForm.Instance = null;
+            Popup.Show = m_oldShow;
+        }
+
+        ServerTests.Wire Open(string owner, string other)
+        {
+            m_fixture.Activate(owner);
+            DataStorage.Setting.Write("NotifSound", "0");
+            m_form = new MainForm();
+            m_form.Show();
+            return new ServerTests.Wire(m_fixture, other);
+        }
+
+        static void Pump(Func<bool> condition)
+        {
+            ServerFixture.WaitFor(() => { Application.DoEvents(); return condition(); });
+        }
+
+        // Reads on the wire while the window runs what the client hands it.
+        static Deserializer Read(ServerTests.Wire wire, TypeHeader header, Notification? type = null)
+        {
+            var read = System.Threading.Tasks.Task.Run(() => wire.Read(header, type));
+            Pump(() => read.IsCompleted);
+            return read.Result;
+        }
+
+        static ActiveChat Show(Contact contact)
+        {
+            TabChat.Instance.RefreshListChat();
+            TabChat.Instance.ShowConversation(contact);
+            return TabChat.Instance.ActiveTabChat;
+        }
+
+        // Clicks the attach menu's item and picks the file in the dialog it opens.
+        static void Attach(string item, string file)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+            ((ToolStripItem)typeof(TabChat).GetField(item, Hidden).GetValue(TabChat.Instance)).PerformClick();
+        }
+
+        // Clicks an item of the menu a right click on the chat's bubble opens.
+        static void Menu(ActiveChat view, ChatMessage chat, string item)
+        {
+            ChatNode node = view.Controls.OfType<ChatNode>().Single(n => n.Properties.Chat.MessageId == chat.MessageId);
+            // Mono names the menu's source control on the right click itself.
+            typeof(ContextMenuStrip).GetMethod("SetSourceControl", Hidden).Invoke(node.ContextMenuStrip, new object[] { node });
+            node.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+        }
+
+        static (string, int) IdOf(Deserializer d)
+        {
+            string from = null;
+            int id = 0;
+            Assert.True(d.Extract(ref from) && d.Extract(ref id));
+            return (from, id);
+        }
+
+        [Fact]
+        public void PictureGoesAsJpegAndComesBackAsAFileAndBigFileIsRefused()
+        {
+            using (var other = Open(Id + "01", Id + "02"))
+            {
+                ActiveChat view = Show(DataStorage.AddContactAuto(Id + "02"));
+                string file = Path.Combine(DataStorage.PublicDataDir, "f");
+                new Bitmap(2000, 1000).Save(file, ImageFormat.Png);
+                Attach("mnAttachPicture", file);
+                Assert.Equal("Gambar ukuran 2000 x 1000", view.AttachmentText);
+                view.SendChat("foto");
+
+                Deserializer chat = Read(other, CHAT);
+                Assert.Equal(Id + "01", IdOf(chat).Item1);
+                byte type = 0;
+                string message = null, ext = null;
+                byte[] bytes = null;
+                Assert.True(chat.Extract(ref type) && chat.Extract(ref message) && chat.Extract(ref ext) && chat.Extract(ref bytes));
+                using (var image = Image.FromStream(new MemoryStream(bytes)))
+                    Assert.Equal(("foto", ".jpg", ImageFormat.Jpeg.Guid, 1024, 512), (message, ext, image.RawFormat.Guid, image.Width, image.Height));
+
+                // Back the other way, the file lands beside the chat.
+                other.Send(CHAT, Id + "01", 7, (byte)0, "balik", ".jpg", bytes);
+                Pump(() => view.Contact.GetConversation().GetList().Any(c => c.Message == "balik" && File.ReadAllBytes(c.Attachment.FileName).SequenceEqual(bytes)));
+
+                using (var f = File.Create(file + ".bin"))
+                    f.SetLength(20L * 1024 * 1024 + 1);
+                Attach("mnAttachFile", file + ".bin");
+                Assert.Contains("File terlalu besar, maksimum 20 MB", m_shown);
+                Assert.Null(view.Attachment);
+            }
+        }
+
+        [Fact]
+        public void RecallIsRefusedOnceReadElseCancelsOnTheOtherSideThenDeleteOneAndAll()
+        {
+            using (var other = Open(Id + "03", Id + "04"))
+            {
+                ActiveChat view = Show(DataStorage.AddContactAuto(Id + "04"));
+                foreach (string text in new[] { "satu", "dua", "tiga" })
+                    view.SendChat(text);
+                Conversation conversation = view.Contact.GetConversation();
+                ChatMessage[] sent = conversation.GetList().ToArray();
+                Pump(() => sent.All(c => c.Status == CHAT_SENT));
+                other.Send(NOTIFICATION, (byte)CHAT_READ, Id + "03", sent[0].MessageId);
+                other.Send(NOTIFICATION, (byte)CHAT_DELIVERED, Id + "03", sent[1].MessageId);
+                Pump(() => sent[0].Status == CHAT_READ && sent[1].Status == CHAT_DELIVERED);
+
+                Menu(view, sent[0], "Tarik Pesan");
+                Assert.Contains("Pesan sudah dibaca/tidak dapat ditarik", m_shown);
+                Menu(view, sent[1], "Tarik Pesan");
+                Assert.Equal(sent[1].MessageId, IdOf(Read(other, NOTIFICATION, CHAT_CANCEL)).Item2);
+                Menu(view, sent[2], "Hapus Pesan");
+                Assert.Equal(new[] { "satu" }, conversation.GetList().Select(c => c.Message));
+
+                Menu(view, sent[0], "Hapus Semua Pesan");
+                Assert.Empty(conversation.GetList());
+                Assert.Empty(view.Controls);
+            }
+        }
+
+        [Fact]
+        public void BroadcastGoesToEachChosenActiveContact()
+        {
+            using (var other = Open(Id + "05", Id + "06"))
+            {
+                Contact active = new Contact(Id + "06", "A", "Ada", null, null), unchosen = new Contact(Id + "07", "B", "Ada", null, null),
+                        inactive = new Contact(Id + "08", "C");
+                foreach (Contact c in new[] { active, unchosen, inactive })
+                    DataStorage.AddContact(c);
+
+                using (var form = new BroadcastForm())
+                {
+                    form.Show();
+                    var list = (CheckedListBox)form.Controls.Find("ListContact", true)[0];
+                    for (int i = 0; i < list.Items.Count; i++)
+                        list.SetItemChecked(i, ((KeyValuePair<Contact, string>)list.Items[i]).Key != unchosen);
+                    form.Controls.Find("txtPesanBroadcast", true)[0].Text = "halo semua";
+                    ((Button)form.Controls.Find("btnKirim", true)[0]).PerformClick();
+                }
+
+                ChatMessage copy = active.GetConversation().GetList().Single();
+                Assert.Equal("🔊 Pesan Broadcast\r\n\r\nhalo semua", copy.Message);
+                Assert.Empty(unchosen.GetConversation().GetList());
+                Assert.Empty(inactive.GetConversation().GetList());
+                Assert.Equal((Id + "05", copy.MessageId), IdOf(Read(other, CHAT)));
+            }
+        }
+
+        [Fact]
+        public void ContactsStatusAndPictureChangesShowInTheFeedNewestFirst()
+        {
+            using (var other = Open(Id + "09", Id + "10"))
+            {
+                Contact contact = DataStorage.AddContactAuto(Id + "10");
+                // The sync's answer: the server knows the owner follows this contact.
+                Pump(() => contact.Status == "Tersedia");
+                other.Send(NOTIFICATION, (byte)USER_UPDATE_STATUS, "sibuk");
+                Pump(() => DataStorage.GetSortedFeed().Length == 1);
+                var picture = new MemoryStream();
+                new Bitmap(8, 8).Save(picture, ImageFormat.Png);
+                other.Send(NOTIFICATION, (byte)USER_UPDATE_DP, picture.ToArray());
+
+                Func<IEnumerable<string>> shown = () => TabFeed.Instance.Controls.Find("lbChange", true).Select(l => l.Text);
+                Pump(() => shown().Count() == 2);
+                Assert.Equal(new[] { "Mengganti gambar profil", "Mengubah status: sibuk" }, shown());
+            }
+        }
+
+        [Fact]
+        public void BlockedContactsChatIsDroppedUntilUnblockedThenContactIsRemoved()
+        {
+            using (var other = Open(Id + "11", Id + "12"))
+            {
+                Contact contact = DataStorage.AddContactAuto(Id + "12");
+                DataStorage.BlockContact(contact);
+                TabChat.Instance.ShowConversation(contact);
+                Assert.Contains("Kontak TERBLOKIR", m_shown);
+                other.Send(CHAT, Id + "11", 1, (byte)0, "spam", string.Empty, Util.EmptyBytes);
+                // Round trips on both sides: the server has passed the chat on and the client has read it.
+                other.Send(LAST_ACTIVITY, Id + "11");
+                Read(other, LAST_ACTIVITY);
+                Network.RequestFriendsLastActivity();
+                Pump(() => contact.LastActivity != default(DateTime));
+
+                DataStorage.UnblockCotact(contact);
+                other.Send(CHAT, Id + "11", 2, (byte)0, "halo", string.Empty, Util.EmptyBytes);
+                Assert.Equal(2, IdOf(Read(other, NOTIFICATION, CHAT_DELIVERED)).Item2);
+                Func<IEnumerable<string>> unread = () => DataStorage.UnprocessedIncomingChat.GetList().Where(c => c.Contact.ID == contact.ID).Select(c => c.Message);
+                Pump(() => unread().Any());
+                Assert.Equal(new[] { "halo" }, unread());
+
+                DataStorage.RemoveContact(contact);
+                TabChat.Instance.RefreshListChat();
+                Assert.Null(TabChat.Instance.ListItemChat.GetControl(contact));
+            }
+        }
+
+        [Fact]
+        public void LastActivityFromTheServerLightsTheDotAndTheStatusLine()
+        {
+            using (Open(Id + "13", Id + "14"))
+            {
+                Contact contact = DataStorage.AddContactAuto(Id + "14");
+                Show(contact);
+                Pump(() => TabChat.Instance.ActiveChatContactStatus.Text == "Online");
+                Assert.True(TabChat.Instance.ActiveChatContactDP.Online);
+                Assert.True(TabChat.Instance.ListItemChat.GetControl(contact).ContactDP.Online);
+            }
+            Assert.Equal("Terakhir dilihat kemarin 09:30", Util.LocalFormatDateStatus(DateTime.Today.AddDays(-1).AddHours(9.5)));
+            Assert.Equal("Terakhir dilihat 03/02/2025 04:05", Util.LocalFormatDateStatus(new DateTime(2025, 2, 3, 4, 5, 0)));
+        }
+    }
+}
