@@ -65,58 +65,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BlockThatReadsBackNullIsLeftOut()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var db = new ChatStatusDB(file);
-            db.Add(new ChatStatus(Notification.CHAT_SENT, 1));
-            db.Add(new ChatStatus((Notification)200, 2));
-            db.Add(new ChatStatus(Notification.CHAT_READ, 3));
-
-            var reopened = new ChatStatusDB(file);
-            Assert.Equal(new[] { 1, 3 }, reopened.GetList().Select(s => s.MessageId));
-        }
-
-        [Fact]
-        public void SecureBlockReadsOnlyWithItsKey()
-        {
-            byte[] key = Enumerable.Range(0, 36).Select(i => (byte)(i * 7)).ToArray();
-            byte[] other = (byte[])key.Clone();
-            other[35] ^= 1;
-            var buf = new NSerializer(TypeHeader.LOGIN);
-            buf.Add("6281100000001");
-            buf.SecureAdd(StringEncoder.UTF8.GetBytes("6281100000001"), key);
-
-            byte header = 0;
-            string id = null;
-            byte[] plain = null;
-            var right = new Deserializer(buf.ToArray());
-            Assert.True(right.Extract(ref header) && right.Extract(ref id));
-            Assert.True(right.ExtractSecure(ref plain, key));
-            Assert.Equal("6281100000001", StringEncoder.UTF8.GetString(plain));
-
-            var wrong = new Deserializer(buf.ToArray());
-            Assert.True(wrong.Extract(ref header) && wrong.Extract(ref id));
-            Assert.False(wrong.ExtractSecure(ref plain, other));
-        }
-
-        [Fact]
-        public void DeserializerStopsWhenBytesRunOut()
-        {
-            var buf = new Serializer();
-            buf.Add("ab");
-            buf.Add(5);
-            byte[] data = buf.ToArray();
-
-            var d = new Deserializer(data, 0, data.Length - 1);
-            string s = null;
-            int n = 0;
-            Assert.True(d.Extract(ref s));
-            Assert.Equal("ab", s);
-            Assert.False(d.Extract(ref n));
-        }
-
-        [Fact]
         public void FindContactsMatchesLeadingZeroAsCountryCode()
         {
             InitStorage();

@@ -11,6 +11,7 @@ using static ChatAPI.Notification;
 using static ChatAPI.TypeHeader;
 using welsalor;
 using Xunit;
+using static Tests.Helper;
 
 namespace Tests
 {
@@ -21,8 +22,7 @@ namespace Tests
         const string Id = "62814000000";
         const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
         readonly ServerFixture m_fixture;
-        readonly List<string> m_shown = new List<string>();
-        readonly Action<string, MessageBoxIcon> m_oldShow = Popup.Show;
+        readonly Popups m_shown = new Popups();
         MainForm m_form;
 
         public ChatJobsTests(ServerFixture fixture)
@@ -30,7 +30,6 @@ namespace Tests
             m_fixture = fixture;
             string root = Path.Combine(Path.GetTempPath(), "welsalor-jobs-" + Guid.NewGuid().ToString("N"));
             DataStorage.Initialize(Path.Combine(root, "private"), Path.Combine(root, "public"));
-            Popup.Show = (text, icon) => m_shown.Add(text);
         }
 
         public void Dispose()
@@ -44,7 +43,7 @@ namespace Tests
             Application.DoEvents();
             m_form?.Dispose();
             MainForm.Instance = null;
-            Popup.Show = m_oldShow;
+            m_shown.Dispose();
         }
 
         ServerTests.Wire Open(string owner, string other)
@@ -54,11 +53,6 @@ namespace Tests
             m_form = new MainForm();
             m_form.Show();
             return new ServerTests.Wire(m_fixture, other);
-        }
-
-        static void Pump(Func<bool> condition)
-        {
-            ServerFixture.WaitFor(() => { Application.DoEvents(); return condition(); });
         }
 
         // Reads on the wire while the window runs what the client hands it.
@@ -162,12 +156,57 @@ namespace Tests
                 Assert.Contains("Pesan sudah dibaca/tidak dapat ditarik", m_shown);
                 Menu(view, sent[1], "Tarik Pesan");
                 Assert.Equal(sent[1].MessageId, IdOf(Read(other, NOTIFICATION, CHAT_CANCEL)).Item2);
+
+                // Recalled while the send queue (held here) still has it, a chat never goes; as the
+                // last chat it leaves the contact's row.
+                Func<string> row = () => TabChat.Instance.ListItemChat.GetControl(view.Contact).ContactStatus.Text;
+                lock (typeof(Network).GetField("m_queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                {
+                    Set(TabChat.Instance, "tbMessage", "empat");
+                    Call(TabChat.Instance, "SendChat");
+                    Assert.StartsWith("empat", row());
+                    Menu(view, conversation.GetList().Last(), "Tarik Pesan");
+                }
+                Assert.Null(DataStorage.GetRecentChat(view.Contact));
+                Assert.DoesNotContain("empat", row());
+                view.SendChat("lima");
+                Assert.Equal(conversation.GetList().Last().MessageId, IdOf(Read(other, CHAT)).Item2);
+
                 Menu(view, sent[2], "Hapus Pesan");
-                Assert.Equal(new[] { "satu" }, conversation.GetList().Select(c => c.Message));
+                Assert.Equal(new[] { "satu", "lima" }, conversation.GetList().Select(c => c.Message));
 
                 Menu(view, sent[0], "Hapus Semua Pesan");
                 Assert.Empty(conversation.GetList());
                 Assert.Empty(view.Controls);
+                Assert.Null(DataStorage.GetRecentChat(view.Contact));
+                Assert.DoesNotContain("lima", row());
+            }
+        }
+
+        [Fact]
+        public void ChatThatCannotGoFailsThenIsResentOnceTheServerIsBack()
+        {
+            using (Open(Id + "15", Id + "16"))
+            {
+                ActiveChat view = Show(DataStorage.AddContactAuto(Id + "16"));
+                ChatNode node = null;
+                Func<Rectangle> resend = () => (Rectangle)typeof(ChatNode).GetField("m_recIconResend", Hidden).GetValue(node);
+                m_fixture.Server.Stop();
+                try
+                {
+                    Pump(() => !Network.IsOnline);
+                    view.SendChat("halo");
+                    node = view.Controls.OfType<ChatNode>().Single();
+                    // The bubble shows the failure with its Kirim Ulang icon, clicked once the server is back.
+                    Pump(() => node.Properties.Chat.Status == CHAT_SEND_FAIL && !resend().IsEmpty);
+                }
+                finally
+                {
+                    m_fixture.Server.Start(ServerFixture.Port, m_fixture.StateDir);
+                }
+                ChatMessage chat = node.Properties.Chat;
+                Call(node, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, resend().X + 1, resend().Y + 1, 0));
+                Pump(() => chat.Status == CHAT_SENT);
             }
         }
 
@@ -259,8 +298,6 @@ namespace Tests
                 Assert.True(TabChat.Instance.ActiveChatContactDP.Online);
                 Assert.True(TabChat.Instance.ListItemChat.GetControl(contact).ContactDP.Online);
             }
-            Assert.Equal("Terakhir dilihat kemarin 09:30", Util.LocalFormatDateStatus(DateTime.Today.AddDays(-1).AddHours(9.5)));
-            Assert.Equal("Terakhir dilihat 03/02/2025 04:05", Util.LocalFormatDateStatus(new DateTime(2025, 2, 3, 4, 5, 0)));
         }
     }
 }

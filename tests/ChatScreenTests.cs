@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ChatAPI;
@@ -11,8 +10,7 @@ namespace Tests
 {
     public class ChatScreenTests : IDisposable
     {
-        readonly List<string> m_shown = new List<string>();
-        readonly Action<string, MessageBoxIcon> m_oldShow = Popup.Show;
+        readonly Popups m_shown = new Popups();
 
         /// <summary>
         /// Fresh storage with an owner, and the chat screen the forms refresh.
@@ -20,13 +18,12 @@ namespace Tests
         public ChatScreenTests()
         {
             ChatApiTests.InitStorage("6281100000001");
-            Popup.Show = (text, icon) => m_shown.Add(text);
             new TabChat();
         }
 
         public void Dispose()
         {
-            Popup.Show = m_oldShow;
+            m_shown.Dispose();
             TabChat.Instance.Dispose();
         }
 

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using ChatAPI;
 using welsalor;
 using Xunit;
 
@@ -10,26 +8,17 @@ namespace Tests
         [Fact]
         public void ActivationRefusesEmptyNumberAndEmptyCode()
         {
-            var said = new List<string>();
-            var show = Popup.Show;
-            Popup.Show = (text, icon) => said.Add(text);
-            try
+            using (var said = new Popups())
+            using (var form = new ActivationForm())
             {
-                using (var form = new ActivationForm())
-                {
-                    form.Show();
-                    form.btnRequestCode.PerformClick();
-                    form.tbNumber.Text = "6281234567";
-                    form.btnSubmit.PerformClick();
+                form.Show();
+                form.btnRequestCode.PerformClick();
+                form.tbNumber.Text = "6281234567";
+                form.btnSubmit.PerformClick();
 
-                    Assert.Equal(new[] { "Nomor HP harus diisi", "Kode aktivasi harus diisi" }, said);
-                    // Neither click reached the server, so the buttons were never disabled.
-                    Assert.True(form.btnRequestCode.Enabled && form.btnSubmit.Enabled);
-                }
-            }
-            finally
-            {
-                Popup.Show = show;
+                Assert.Equal(new[] { "Nomor HP harus diisi", "Kode aktivasi harus diisi" }, said);
+                // Neither click reached the server, so the buttons were never disabled.
+                Assert.True(form.btnRequestCode.Enabled && form.btnSubmit.Enabled);
             }
         }
     }

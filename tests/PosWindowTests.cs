@@ -1,51 +1,16 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using ChatAPI;
 using ChatAPI.Connector;
 using welsalor;
+using welsalor.BRIMENIX;
 using Xunit;
+using static Tests.Helper;
 
 namespace Tests
 {
     public class PosWindowTests
     {
-        static T Find<T>(Control root, string name) where T : Control
-        {
-            return (T)root.Controls.Find(name, true)[0];
-        }
-
-        /// <summary>
-        /// Opens the tab whose content is T and returns that content.
-        /// </summary>
-        static T OpenTab<T>(TrxForm form) where T : Control
-        {
-            var tabs = Find<CustomTabControl>(form, "tabTrx");
-            CustomTabPage page = tabs.Controls.OfType<CustomTabPage>().First(p => p.Content is T);
-            tabs.SelectTab(page);
-            return (T)page.Content;
-        }
-
-        /// <summary>
-        /// While a PIN form is modal, types the next PIN into it and presses OK, until none is left.
-        /// </summary>
-        static void AnswerPins(params string[] pins)
-        {
-            var queue = new Queue<string>(pins);
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                TrxPinForm pin = Application.OpenForms.OfType<TrxPinForm>().FirstOrDefault(f => f.Visible);
-                if (pin == null)
-                    return;
-                Find<TextBox>(pin, "txtPin").Text = queue.Dequeue();
-                Find<Button>(pin, "btnOK").PerformClick();
-                if (queue.Count == 0)
-                    timer.Dispose();
-            };
-            timer.Start();
-        }
-
         static TrxForm Open(string posId, params string[] product)
         {
             ChatApiTests.InitStorage();
@@ -62,16 +27,12 @@ namespace Tests
             Find<ComboBox>(prepaid, "cbProductType").SelectedIndex = 0;
             Find<TextBox>(prepaid, "txtDestination").Text = "081234567890";
 
-            var shown = new List<string>();
-            var old = Popup.Show;
-            Popup.Show = (text, icon) => shown.Add(text);
-            try
+            using (var shown = new Popups())
             {
-                AnswerPins("", "1234");
-                Find<Button>(prepaid, "btnProcess").PerformClick();
+                using (AnswerDialogs("", "1234"))
+                    Click(prepaid, "btnProcess");
+                Assert.Equal(new[] { "PIN belum diisi" }, shown);
             }
-            finally { Popup.Show = old; }
-            Assert.Equal(new[] { "PIN belum diisi" }, shown);
 
             form.SetTrxSent();
             TrxData td = form.ContactServer.GetHistory().GetList().Single();
@@ -94,8 +55,8 @@ namespace Tests
             Find<ComboBox>(postpaid, "cbProductType").SelectedIndex = 0;
             Find<TextBox>(postpaid, "txtDestination").Text = "530000123456";
             Find<TextBox>(postpaid, "tbHpCustomer").Text = "0812999";
-            AnswerPins("4321");
-            Find<Button>(postpaid, "btnProcess").PerformClick();
+            using (AnswerDialogs("4321"))
+                Click(postpaid, "btnProcess");
 
             InqData inq = postpaid.InqData;
             Assert.Equal("0812999", inq.HpCustomer);
@@ -104,13 +65,31 @@ namespace Tests
             uc_CheckBill bill = postpaid.Controls.OfType<uc_CheckBill>().Single();
             Assert.Equal("<html>TAGIHAN 150000</html>", Find<uc_Html>(bill, "htmlBill").DocumentText);
 
-            AnswerPins("4321");
-            Find<Button>(bill, "btnPay").PerformClick();
+            using (AnswerDialogs("4321"))
+                Click(bill, "btnPay");
             Assert.Null(bill.Parent);
             form.SetTrxSent();
             TrxData paid = form.ContactServer.GetHistory().FindTrxById(inq.TrxId);
             Assert.Equal("530000123456", paid.Destination);
             Assert.Equal("PENDING", paid.GetStatus());
+        }
+
+        [Fact]
+        public void BookingStaysOnScreenWhenThePinIsCancelledThenIsPaid()
+        {
+            TrxForm form = Open("kai_1", "BRIMENIX", "Tiket Kereta", "KAI", "0", "201");
+            Click(OpenTab<uc_Ticket>(form), "btnBrimenix");
+            form.SetBook(new BookResult(new[] { "77", "1", "2", "0", "ARGO 08:00####Rp 300.000" }));
+            uc_BookResult booking = form.Controls.OfType<uc_BookResult>().Single();
+
+            using (AnswerDialogs((string)null))
+                Click(booking, "btnPay");
+            Assert.False(booking.IsDisposed);
+            using (AnswerDialogs("1234"))
+                Click(booking, "btnPay");
+            Assert.True(booking.IsDisposed);
+            form.SetTrxSent();
+            Assert.Equal("77", form.ContactServer.GetHistory().FindTrxById(77).Destination);
         }
     }
 }

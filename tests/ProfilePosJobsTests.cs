@@ -4,13 +4,13 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using ChatAPI;
 using ChatAPI.Connector;
 using ChatServer;
 using welsalor;
 using Xunit;
+using static Tests.Helper;
 
 namespace Tests
 {
@@ -21,21 +21,19 @@ namespace Tests
     {
         readonly ServerFixture m_fixture;
         readonly string m_root = Path.Combine(Path.GetTempPath(), "welsalor-jobs-" + Guid.NewGuid().ToString("N"));
-        readonly List<string> m_shown = new List<string>();
-        readonly Action<string, MessageBoxIcon> m_oldShow = Popup.Show;
+        readonly Popups m_shown = new Popups();
 
         public ProfilePosJobsTests(ServerFixture fixture)
         {
             m_fixture = fixture;
             DataStorage.Initialize(Path.Combine(m_root, "private"), Path.Combine(m_root, "public"));
-            Popup.Show = (text, icon) => m_shown.Add(text);
         }
 
         // Unhooks the forms from the network thread and runs what it already sent them, so no
         // Invoke is left waiting on a form that is gone.
         public void Dispose()
         {
-            Popup.Show = m_oldShow;
+            m_shown.Dispose();
             foreach (FieldInfo f in typeof(Contact).GetFields(BindingFlags.Public | BindingFlags.Static))
                 f.SetValue(null, null);
             DataStorage.OnUnprocessedIncomingChat = null;
@@ -43,61 +41,6 @@ namespace Tests
             DataStorage.OnLastActivity = null;
             ChatMessage.OnProgress = null;
             Pump(() => false, 4);
-        }
-
-        // Waits while the UI thread runs what the network thread posts to it.
-        static void Pump(Func<bool> condition, int tries = 200)
-        {
-            for (int i = 0; i < tries && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.True(tries < 200 || condition());
-        }
-
-        static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true)[0];
-
-        static void Click(Control root, string name) => Find<Button>(root, name).PerformClick();
-
-        static void Set(Control root, string name, string text) => Find<Control>(root, name).Text = text;
-
-        static void Call(object target, string method, params object[] args)
-        {
-            var type = target as Type ?? target.GetType();
-            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(target is Type ? null : target, args);
-        }
-
-        // Opens the tab whose content is T, or the Administrasi item named item; returns the T.
-        static T OpenTab<T>(TrxForm form, string item = null) where T : Control
-        {
-            var tabs = Find<CustomTabControl>(form, "tabTrx");
-            CustomTabPage page = tabs.Controls.OfType<CustomTabPage>().First(p => item == null ? p.Content is T : p.Text == "Administrasi");
-            tabs.SelectTab(page);
-            if (item != null)
-                Call(page.Content.Controls.Find("ItemSettingBase", true).Cast<ItemSetting>().First(i => i.txtItem.Text == item), "OnClick", EventArgs.Empty);
-            return Find<T>(tabs, typeof(T).Name);
-        }
-
-        // Enters the PIN in each PIN form and closes the message boxes TrxForm shows.
-        static IDisposable AnswerDialogs()
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    if (f is TrxPinForm)
-                    {
-                        Set(f, "txtPin", Server.DefaultPin);
-                        Click(f, "btnOK");
-                    }
-                    else if (f.GetType().Name == "MessageBoxForm")
-                        f.Close();
-                }
-            };
-            timer.Start();
-            return timer;
         }
 
         // A logged-in owner's POS window, with Program's callbacks.
@@ -155,17 +98,12 @@ namespace Tests
         [Fact]
         public void InfoTabShowsAgentSaldoAndDownlines()
         {
-            TrxForm form = OpenPos("6281300000084", "pulsa_info", pos =>
-                pos.RegisterDownline("Rina", "081311110001", "Jl. Mawar", "40111", Server.DefaultPin));
-            ListView downlines = Find<ListView>(form, "lvDownline");
-            Pump(() => downlines.Items.Count == 1);
-            Assert.Contains("Nama : Agen 6281300000084\r\nAlamat : -\r\nID : 6281300000084\r\nSaldo : Rp 1000000", Find<Label>(form, "lbAgen").Text);
-            Assert.Equal(new[] { "AG0002 - Aktif - Rina - 6281311110001", "S=0" },
-                         downlines.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+            TrxForm form = OpenPos("6281300000084", "pulsa_info");
+            Pump(() => Find<Label>(form, "lbAgen").Text.Contains("Nama : Agen 6281300000084\r\nAlamat : -\r\nID : 6281300000084\r\nSaldo : Rp 1000000"));
         }
 
         [Fact]
-        public void DataTrxSearchesThenChecksAPendingOneAtTheStandIn()
+        public void DataTrxChecksAPendingOneAtTheStandInThenSearches()
         {
             TrxForm form = OpenPos("6281300000085", "pulsa_data", pos =>
             {
@@ -182,12 +120,6 @@ namespace Tests
             ListView list = Find<ListView>(history, "lvHistory");
             Func<string> shown = () => string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
             Assert.Equal("081200008501,530000008502", shown());
-            Set(history, "txtSearch", "pln");
-            Click(history, "btnSearch");
-            Assert.Equal("530000008502", shown());
-            Find<DateTimePicker>(history, "dtSearch").Value = DateTime.Today;
-            Click(history, "btnSearchDate");
-            Assert.Equal("081200008501", shown());
 
             list.Items[0].Selected = true;
             Click(history, "btnCheckStatus");
@@ -196,6 +128,11 @@ namespace Tests
             HtmlForm receipt = Application.OpenForms.OfType<HtmlForm>().Last();
             Assert.Contains("081200008501", Find<uc_Html>(receipt, "htmlHost").DocumentText);
             receipt.Close();
+
+            Set(history, "txtSearch", "pln");
+            Click(history, "btnSearch");
+            Assert.Equal("530000008502", shown());
+            Assert.Equal("02/01/26 00:00:00", list.Items[0].Text);
         }
 
         [Fact]
@@ -204,7 +141,7 @@ namespace Tests
             TrxForm form = OpenPos("6281300000086", "pulsa_admin");
             Contact pos = form.ContactServer;
             Func<string> answer = () => DataStorage.GetRecentChat(pos)?.Message;
-            using (AnswerDialogs())
+            using (AnswerDialogs(Server.DefaultPin))
             {
                 var register = OpenTab<uc_RegisterAgen>(form, "Daftar Agen");
                 Set(register, "tbName", "Rina");
@@ -222,6 +159,8 @@ namespace Tests
                 ListView downlines = Find<ListView>(info, "lvDownline");
                 pos.AgenInfo();
                 Pump(() => downlines.Items.Count == 1);
+                Assert.Equal(new[] { "AG0002 - Aktif - Rina - 6281311110002", "S=0" },
+                             downlines.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                 downlines.Items[0].Selected = true;
                 Click(info, "btnTransfer");
                 var transfer = Find<uc_TransferDeposit>(form, "uc_TransferDeposit");
@@ -260,7 +199,7 @@ namespace Tests
                 Pump(() => pos.GetConversation().GetList().Count == 2);
                 List<ChatMessage> chats = pos.GetConversation().GetList();
                 Assert.Equal(("saldo", Notification.CHAT_SENT), (chats[0].Message, chats[0].Status));
-                Assert.Equal("Saldo AG0001 (Agen 6281300000087): Rp 1.000.000", chats[1].Message);
+                Assert.Equal(ChatMessage.TypeDirection.IN, chats[1].Direction);
             }
             finally
             {

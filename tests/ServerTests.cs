@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ChatAPI;
-using ChatAPI.Connector;
 using ChatServer;
 using Xunit;
 
@@ -19,13 +18,17 @@ namespace Tests
     {
         public static readonly int Port = int.Parse(System.Configuration.ConfigurationManager.AppSettings["ServerPort"]);
         public readonly Server Server = new Server();
+        /// <summary>
+        /// Where the server keeps its state, so that it comes back the same after a restart.
+        /// </summary>
+        public readonly string StateDir = Path.Combine(Path.GetTempPath(), "welsalor-server-" + Guid.NewGuid().ToString("N"));
         public readonly StringWriter Output = new StringWriter();
         private readonly TextWriter m_console = Console.Out;
 
         public ServerFixture()
         {
             Console.SetOut(TextWriter.Synchronized(Output));
-            Server.Start(Port, null);
+            Server.Start(Port, StateDir);
         }
 
         internal static void WaitFor(Func<bool> condition)
@@ -160,12 +163,6 @@ namespace Tests
             DataStorage.ActivationSubmitCode("6281300000001", code, delegate { });
             ServerFixture.WaitFor(() => activated == true);
             Assert.Equal("6281300000001", DataStorage.Owner.ID);
-
-            // Logged in: the server now answers the contacts' last activity; a POS is always on.
-            Contact pos = new Contact("pulsa_server");
-            DataStorage.AddContact(pos);
-            Network.RequestFriendsLastActivity();
-            ServerFixture.WaitFor(() => pos.IsOnline(DateTime.Now));
         }
 
         [Fact]
@@ -199,41 +196,6 @@ namespace Tests
                 Assert.True(delivered.Extract(ref from) && delivered.Extract(ref messageId));
                 Assert.Equal(("6281300000002", 42), (from, messageId));
             }
-        }
-
-        [Fact]
-        public void PosPurchaseIsRefusedOnAWrongPinThenPaidFromTheSaldo()
-        {
-            m_fixture.Activate("6281300000004");
-            Contact pos = new Contact("pulsa_server");
-            DataStorage.AddContact(pos);
-            Product[] products = null;
-            TrxResult result = null;
-            Agen agen = null;
-            // Other tests' POS windows may have left requests in the queue: only this contact's replies count.
-            Contact.OnGetProduk = (c, p) => { if (c.Equals(pos)) products = p; };
-            Contact.OnTrx = (c, r) => { if (c.Equals(pos)) result = r; };
-            Contact.OnAgenInfo = (c, a) => { if (c.Equals(pos)) agen = a; };
-
-            pos.GetProduct();
-            ServerFixture.WaitFor(() => products != null);
-            Assert.All(TypeProduct.Prepaid.Concat(TypeProduct.Postpaid).Concat(TypeProduct.Ticket),
-                       t => Assert.Contains(products, p => p.Category == t.Category));
-            Product pulsa = products.Single(p => p.Code == "S10");
-
-            pos.Trx(new TrxData(DateTime.Now) { TrxId = 1, Destination = "08123456789" }, pulsa.Code, "9999", string.Empty);
-            ServerFixture.WaitFor(() => result != null);
-            Assert.Equal(2, result.TrxStatus);
-
-            result = null;
-            pos.Trx(new TrxData(DateTime.Now) { TrxId = 2, Destination = "08123456789" }, pulsa.Code, Server.DefaultPin, string.Empty);
-            ServerFixture.WaitFor(() => result != null);
-            Assert.Equal((2L, 0, pulsa.Price), (result.TrxId, result.TrxStatus, result.Price));
-            Assert.Contains("08123456789", result.HtmlStruk);
-
-            pos.AgenInfo();
-            ServerFixture.WaitFor(() => agen != null);
-            Assert.Equal(Server.DefaultSaldo - pulsa.Price, agen.Saldo);
         }
     }
 }

@@ -21,15 +21,6 @@ namespace Tests
             }
         }
 
-        static string Capture(System.Action act)
-        {
-            string shown = null;
-            var old = Popup.Show;
-            Popup.Show = (text, icon) => shown = text;
-            try { act(); } finally { Popup.Show = old; }
-            return shown;
-        }
-
         [Fact]
         public void BookingSendsChosenClassAndOnePassengerPerAdultAndInfant()
         {
@@ -43,13 +34,15 @@ namespace Tests
 
             var rows = All(book).OfType<uc_KelasKereta>().ToList();
             Assert.Equal(3, rows.Count);
-            Assert.Equal("Kelas kereta belum dipilih", Capture(() => Assert.Null(book.GetBookData())));
-
-            rows[0].Selected = true;
-            rows[2].Selected = true;
-            Assert.False(rows[0].Selected);
-
-            Assert.Equal("Nama penumpang belum diisi", Capture(() => Assert.Null(book.GetBookData())));
+            using (var shown = new Popups())
+            {
+                Assert.Null(book.GetBookData());
+                rows[0].Selected = true;
+                rows[2].Selected = true;
+                Assert.False(rows[0].Selected);
+                Assert.Null(book.GetBookData());
+                Assert.Equal(new[] { "Kelas kereta belum dipilih", "Nama penumpang belum diisi" }, shown);
+            }
             Assert.Empty(book.Controls.Find("tbNama3", true));
             for (int i = 0; i < 3; i++)
                 book.Controls.Find("tbNama" + i, true)[0].Text = "P" + i;
@@ -63,6 +56,7 @@ namespace Tests
         [Fact]
         public void ChangePinRefusesMismatchedPins()
         {
+            using (var shown = new Popups())
             using (var form = new Form())
             {
                 var uc = new uc_ChangePIN();
@@ -70,8 +64,8 @@ namespace Tests
                 form.Show();
                 uc.Controls.Find("tbNewPin", true)[0].Text = "123456";
                 uc.Controls.Find("tbConfirm", true)[0].Text = "123465";
-                var send = (Button)uc.Controls.Find("btnSend", true)[0];
-                Assert.Equal("Konfirmasi PIN baru tidak sama", Capture(send.PerformClick));
+                ((Button)uc.Controls.Find("btnSend", true)[0]).PerformClick();
+                Assert.Equal("Konfirmasi PIN baru tidak sama", shown.Single());
             }
         }
     }

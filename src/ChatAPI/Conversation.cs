@@ -131,12 +131,17 @@ namespace ChatAPI
             int index = m_chats.FindChatIndex(chat.MessageId);
             if (index >= 0)
                 m_chats.RemoveAt(index);
+
+            ChatMessage recent = DataStorage.GetRecentChat(Parent);
+            if (recent != null && recent.MessageId == chat.MessageId)
+                DataStorage.ClearRecentChat(Parent);
         }
 
         public void Clear()
         {
             while (m_chats.Count > 0)
                 m_chats.RemoveAt(m_chats.Count - 1);
+            DataStorage.ClearRecentChat(Parent);
         }
 
         /// <summary>

@@ -211,6 +211,7 @@ namespace ChatAPI
                     Connect();
                 if (!IsOnline)
                 {
+                    FailChats();
                     Thread.Sleep(500);
                     continue;
                 }
@@ -225,6 +226,33 @@ namespace ChatAPI
                 if (Transmit(item.Buffer, item.Progress) && item.State != null)
                     item.State.Contact.NotifyPosSent(item.State.Type);
             }
+        }
+
+        /// <summary>
+        /// With the server out of reach, the queued chats (the packets that report to a progress)
+        /// fail at once, so they can be resent; the rest wait for the connection.
+        /// </summary>
+        private static void FailChats()
+        {
+            List<Item> failed;
+            lock (m_queue)
+            {
+                failed = m_queue.FindAll(delegate(Item item) { return item.Progress != null; });
+                m_queue.RemoveAll(failed.Contains);
+            }
+
+            foreach (Item item in failed)
+                item.Progress.SetProgress(false, 0, 0);
+        }
+
+        /// <summary>
+        /// Takes the packet that reports to progress out of the queue before it goes; false when
+        /// none is queued.
+        /// </summary>
+        public static bool Cancel(IProgress progress)
+        {
+            lock (m_queue)
+                return m_queue.RemoveAll(delegate(Item item) { return item.Progress == progress; }) > 0;
         }
 
         private static void CheckTimeOut()

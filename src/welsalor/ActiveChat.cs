@@ -360,6 +360,7 @@ namespace welsalor
         internal void Remove(ChatMessage chat)
         {
             Contact.GetConversation().Remove(chat);
+            TabChat.Instance.RefreshListChat();
 
             for (var i = 0; i < m_all.Count; i++)
             {

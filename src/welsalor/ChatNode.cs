@@ -424,9 +424,9 @@ namespace welsalor
 				if (chat.Status == Notification.CHAT_READ)
 					Popup.Error("Pesan sudah dibaca/tidak dapat ditarik");
 				else {
-					// A pending message hasn't reached the contact, so it is removed locally with
-					// no cancel notice. Otherwise a network connection is required.
-					if (chat.Status != Notification.CHAT_PENDING) {
+					// A message still in the send queue is taken out of it and needs no cancel
+					// notice. Otherwise a network connection is required.
+					if (!Network.Cancel(chat)) {
 						if (!Network.IsOnline) {
 							Popup.Error("Tidak ada koneksi jaringan");
 							return;
@@ -482,9 +482,9 @@ namespace welsalor
 		}
 		
 		/// <summary>
-		/// The menu items depend on where the right-click landed. Over an attachment it shows the
-		/// file items. Elsewhere it shows copy, and recall is enabled only for outgoing messages
-		/// that haven't been read or failed.
+		/// Recall is enabled only for outgoing messages that are pending, sent or delivered,
+		/// wherever the right-click landed. Over an attachment the menu shows the file items;
+		/// elsewhere it shows copy.
 		/// </summary>
 		private static void Menu_Opening(Object sender, System.ComponentModel.CancelEventArgs e)
 		{

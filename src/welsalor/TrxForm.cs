@@ -261,7 +261,7 @@ namespace welsalor
                 ContactServer.GetProduct();
         }
 
-        internal void SubmitTrx(Product product, string period, string destination, string hpCustomer, long trxId = 0)
+        internal bool SubmitTrx(Product product, string period, string destination, string hpCustomer, long trxId = 0)
         {
             TrxPinForm p = new TrxPinForm();
             if (p.ShowDialog(this) == DialogResult.OK)
@@ -273,7 +273,9 @@ namespace welsalor
                 td.TrxStatus = 1;
                 ShowProgress(td, 18000, "Transaksi sedang dalam proses, silahkan tunggu atau Cek Status melalui Data Trx");
                 ContactServer.Trx(td, string.IsNullOrEmpty(period) ? product.Code : product.Code + "." + period, p.Password, hpCustomer);
+                return true;
             }
+            return false;
         }
 
         internal static TrxForm Get(Contact contactSrv, bool createNew, bool show)

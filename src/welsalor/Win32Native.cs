@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace welsalor
@@ -41,11 +42,17 @@ namespace welsalor
             return Form.ActiveForm == form;
         }
 
+        private static readonly List<Form> m_flashing = new List<Form>();
+
         /// <summary>
-        /// Blinks the title a few times, stopping as soon as the form is activated.
+        /// Blinks the title a few times, stopping as soon as the form is activated. A form blinks
+        /// once at a time, so the title it gets back is its own.
         /// </summary>
         public static void Flash(Form form)
         {
+            if (m_flashing.Contains(form))
+                return;
+            m_flashing.Add(form);
             string title = form.Text;
             int count = 0;
             var timer = new Timer { Interval = 500 };
@@ -55,6 +62,7 @@ namespace welsalor
                 timer.Dispose();
                 form.Activated -= stop;
                 form.Text = title;
+                m_flashing.Remove(form);
             };
             timer.Tick += delegate
             {

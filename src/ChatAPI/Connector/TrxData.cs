@@ -33,8 +33,7 @@ namespace ChatAPI.Connector
 
 		public string GetDate()
 		{
-			// hh is the 12-hour clock and no AM/PM is printed, so 09:00 and 21:00 look the same.
-			return Date.ToString("dd/MM/yy hh:mm:ss");
+			return Date.ToString("dd/MM/yy HH:mm:ss");
 		}
 
 		public string GetStruk()

@@ -47,7 +47,9 @@ namespace welsalor.BRIMENIX
                 return;
             }
 
-            formTrx.SubmitTrx(providers[0].ListProduct[0], null, m_trxId.ToString(), null, m_trxId);
+            // A cancelled PIN form leaves the booking on screen, ready to pay again.
+            if (!formTrx.SubmitTrx(providers[0].ListProduct[0], null, m_trxId.ToString(), null, m_trxId))
+                return;
             // Disposing this also disposes the booking screen behind it.
             Dispose();
             formTrx.TerminateSessionBRIMENIX();
