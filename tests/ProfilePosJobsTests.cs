@@ -96,7 +96,7 @@ namespace Tests
         }
 
         [Fact]
-        public void InfoTabShowsAgentSaldoAndDownlines()
+        public void InfoTabShowsTheAgentsDataAndSaldo()
         {
             TrxForm form = OpenPos("6281300000084", "pulsa_info");
             Pump(() => Find<Label>(form, "lbAgen").Text.Contains("Nama : Agen 6281300000084\r\nAlamat : -\r\nID : 6281300000084\r\nSaldo : Rp 1000000"));
