@@ -75,6 +75,14 @@ namespace Tests
             var found = DataStorage.FindContacts("0812");
             Assert.Equal(new[] { "6285700000002", "6281234500001" }, found.Select(c => c.ID));
             Assert.Empty(DataStorage.FindContacts("0"));
+
+            // Blocked contacts go last, by name among themselves.
+            foreach (var blocked in new[] { new Contact("6281200000004", "Eko"), new Contact("6281200000005", "Budi") })
+            {
+                DataStorage.AddContact(blocked);
+                DataStorage.BlockContact(blocked);
+            }
+            Assert.Equal(new[] { "Andi", "Citra 0812", "Dewi", "Budi", "Eko" }, DataStorage.GetSortedContacts().Select(c => c.Name));
         }
 
         [Fact]
@@ -113,6 +121,17 @@ namespace Tests
             var updated = new TrxHistoryDB(file).FindTrxById(2);
             Assert.True(updated.IsStrukAvailable);
             Assert.Equal("<p>struk</p>", updated.GetStruk());
+
+            // A reply with no status number keeps the default, Hubungi CS.
+            db.Update(new TrxResult(new[] { "3", "", "?", "" }));
+            Assert.Equal("Hubungi CS", db.FindTrxById(3).GetStatus());
+        }
+
+        [Fact]
+        public void Utf16TextDropsAnOddTrailingByte()
+        {
+            Assert.Equal("", StringEncoder.UTF16.GetString(new byte[] { 65 }));
+            Assert.Equal("A", StringEncoder.UTF16.GetString(new byte[] { 65, 0, 66 }));
         }
     
         [Fact]

@@ -263,8 +263,9 @@ namespace Tests
         {
             using (var other = Open(Id + "11", Id + "12"))
             {
-                Contact contact = DataStorage.AddContactAuto(Id + "12");
+                Contact contact = new Contact(Id + "12");
                 DataStorage.BlockContact(contact);
+                DataStorage.AddContact(contact);
                 TabChat.Instance.ShowConversation(contact);
                 Assert.Contains("Kontak TERBLOKIR", m_shown);
                 other.Send(CHAT, Id + "11", 1, (byte)0, "spam", string.Empty, Util.EmptyBytes);
@@ -275,6 +276,8 @@ namespace Tests
                 Pump(() => contact.LastActivity != default(DateTime));
 
                 DataStorage.UnblockCotact(contact);
+                // Unblocked, the contact is synced: the server answers with its status.
+                Pump(() => contact.Status == "Tersedia");
                 other.Send(CHAT, Id + "11", 2, (byte)0, "halo", string.Empty, Util.EmptyBytes);
                 Assert.Equal(2, IdOf(Read(other, NOTIFICATION, CHAT_DELIVERED)).Item2);
                 Func<IEnumerable<string>> unread = () => DataStorage.UnprocessedIncomingChat.GetList().Where(c => c.Contact.ID == contact.ID).Select(c => c.Message);

@@ -58,9 +58,10 @@ namespace ChatAPI {
 
         public static int Comparer(Contact a, Contact b) {
             if (a.IsBlocked) {
-                return 1;
-            }
-            if (b.IsBlocked) {
+                if (!b.IsBlocked) {
+                    return 1;
+                }
+            } else if (b.IsBlocked) {
                 return -1;
             }
             if (!a.IsActive) {

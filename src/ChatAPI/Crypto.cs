@@ -69,7 +69,7 @@ namespace ChatAPI {
 
             // validasi
 
-            if (key == null || key.Length != 36 || length == 0
+            if (key == null || key.Length != 36 || length <= 4
                 || inData == null || (inIndex | length) < 0 || inIndex + length > inData.Length
                 || outData == null || (outIndex | length) < 0 || outIndex + length - 4 > outData.Length) {
                 return false;

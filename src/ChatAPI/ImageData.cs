@@ -8,6 +8,7 @@ namespace ChatAPI
     {
         private byte[] m_data;
         private Image m_image;
+        private Image m_imageCircle;
 
         /// <summary>
         /// Computed once from the bytes. It stays 0 when data is null, the same value SyncContact
@@ -41,9 +42,10 @@ namespace ChatAPI
         {
             get
             {
-                if (m_image == null)
-                    m_image = ToCircleBitmap(ToImage(m_data));
-                return m_image;
+                if (m_imageCircle == null)
+                    using (Image image = ToImage(m_data))
+                        m_imageCircle = ToCircleBitmap(image);
+                return m_imageCircle;
             }
         }
 
@@ -68,6 +70,7 @@ namespace ChatAPI
                 g.SetClip(path);
                 g.DrawImage(image, Point.Empty);
             }
+            path.Dispose();
 
             return result;
         }

@@ -25,7 +25,7 @@ namespace ChatAPI
 			protected unsafe override void Copy(byte* source, char* destination, int charsCount)
 			{
 				// The do-while copies before it tests, so charsCount must be at least 1; the
-				// public methods return early on a length of 0.
+				// public methods return early on a char count of 0.
 				do
 				{
 					*destination = (char)*(ushort*)source;
@@ -96,12 +96,12 @@ namespace ChatAPI
 			if (value == null || (startIndex | length) < 0 || startIndex + length > value.Length)
 				throw new ArgumentException();
 
-			if (length == 0)
-				return string.Empty;
-
 			// length arrives as a byte count and becomes a char count; an odd trailing byte is
 			// dropped, e.g. 5 bytes in UTF16 give 2 chars.
 			length /= this.BytesPerChar();
+
+			if (length == 0)
+				return string.Empty;
 
 			// Copy fills this string's own buffer through a pinned pointer before it is returned.
 			string result = Util.FastAllocateString(length);
@@ -156,10 +156,10 @@ namespace ChatAPI
 			if (value == null || (startIndex | length) < 0 || startIndex + length > value.Length)
 				throw new ArgumentException();
 
+			length /= this.BytesPerChar();
+
 			if (length == 0)
 				return Util.EmptyChars;
-
-			length /= this.BytesPerChar();
 
 			char[] result = new char[length];
 			this.Copy(value, startIndex, result, 0, length);

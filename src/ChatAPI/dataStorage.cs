@@ -168,6 +168,8 @@ namespace ChatAPI
         /// </summary>
         internal static void SetActivationResult(byte[] cryptoKey)
         {
+            // Read once: the waiting thread clears the field when its wait ends.
+            ManualResetEvent waitEvent = m_activationWaitEvent;
             bool success =
                 !string.IsNullOrEmpty(m_activationOwnerId) &&
                 cryptoKey.Length == 36;
@@ -178,11 +180,11 @@ namespace ChatAPI
                 m_activationOwnerId = null;
                 Login();
             }
-            else if (m_activationWaitEvent != null)
+            else if (waitEvent != null)
             {
                 // A failed reply while a probe is waiting only wakes the probe, and OnActivation
                 // is not raised.
-                m_activationWaitEvent.Set();
+                waitEvent.Set();
                 return;
             }
 
@@ -441,8 +443,8 @@ namespace ChatAPI
             if (index >= 0)
             {
                 DataStorage.BlockedContacts.RemoveAt(index);
-                SyncContact(contact);
                 contact.IsBlocked = false;
+                SyncContact(contact);
             }
         }
 

@@ -12,7 +12,8 @@ namespace ChatAPI.Connector
 		{
 			long.TryParse(data[0], out TrxId);
 			TrxStatus = 3;
-			int.TryParse(data[1], out TrxStatus);
+			if (int.TryParse(data[1], out int status))
+				TrxStatus = status;
 			Description = data[2];
 			HtmlStruk = data[3];
 
