@@ -60,10 +60,13 @@ namespace welsalor
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
-            // Without a wallpaper nothing is drawn, and the transparent back color shows the
-            // parent.
+            // Without a wallpaper only the base background is drawn, and the transparent back
+            // color shows the parent.
             if (TabChat.ChatWallpaper == null)
+            {
+                base.OnPaintBackground(e);
                 return;
+            }
 
             var panel = Parent as PanelBackground;
             if (panel != null)
@@ -351,6 +354,11 @@ namespace welsalor
             Contact.GetConversation().Clear();
 
             m_hiddenCount = 0;
+            // The shared text box leaves its bubble first, so disposing the bubbles spares it.
+            ChatNode.DiscardEdit();
+            foreach (var n in m_all)
+                if (n.Node != null)
+                    n.Node.Dispose();
             m_all.Clear();
             Controls.Clear();
 
@@ -370,7 +378,11 @@ namespace welsalor
                 {
                     m_all.RemoveAt(i);
                     if (n.Node != null)
+                    {
+                        ChatNode.DiscardEdit();
                         Controls.Remove(n.Node);
+                        n.Node.Dispose();
+                    }
 
                     CheckHiddenItems();
                     return;

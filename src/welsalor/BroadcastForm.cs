@@ -75,11 +75,9 @@ namespace welsalor
                         {
                             tp.ActiveTabChat.PrepareConversation();
                         }
-                    }
 
-                    // Unlike the conversation refresh above, this call has no null or disposed
-                    // check on TabChat.Instance.
-                    TabChat.Instance.RefreshListChat();
+                        tp.RefreshListChat();
+                    }
                 }
             }
 
@@ -118,6 +116,7 @@ namespace welsalor
                 // The attachment always gets a ".jpg" extension, whatever format the browsed image
                 // had.
                 this.att = new Attachment(".jpg", ImageUtil.Compress(bmp, 1024));
+                bmp.Dispose();
                 this.pnlAttachment.Visible = true;
             }
         }

@@ -267,6 +267,8 @@ namespace welsalor
 		/// top-right. Incoming ones point it at the top-left, with the body offset 10 px.
 		/// </summary>
 		private void SetupBaloon(int radius, int w, int h) {
+			if (m_path != null)
+				m_path.Dispose();
 			var path = m_path = new GraphicsPath();
 			int diameter = radius * 2;
 			Rectangle arc = new Rectangle(0, 0, diameter, diameter);
@@ -594,12 +596,12 @@ namespace welsalor
 					m_iconTooltip.Show("Kirim Ulang", this, new Point(m_recIconResend.X, m_recIconResend.Y - 21), 1000);
 			}
 			
-			// Only one icon's hover state changes per move. Both icons sit side by side, so the
-			// other catches up on the next move.
+			// Both icons' hover states follow each move, so at most one of them is set.
 			if (bdel != m_delBtnHovered) {
 				m_delBtnHovered = bdel;
 				Invalidate(m_recIconStatus);
-			} else if (bres != m_resendBtnHovered) {
+			}
+			if (bres != m_resendBtnHovered) {
 				m_resendBtnHovered = bres;
 				Invalidate(m_recIconResend);
 			}

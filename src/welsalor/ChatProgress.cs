@@ -66,6 +66,8 @@ namespace welsalor
 		/// </summary>
 		protected override void OnResize(EventArgs eventargs)
 		{
+			if (m_path != null)
+				m_path.Dispose();
 			m_path = ImageUtil.CreateRoundedBox(Size, 4, Padding.Empty);
 			base.OnResize(eventargs);
 		}

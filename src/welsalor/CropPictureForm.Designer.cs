@@ -10,6 +10,8 @@ namespace welsalor
             {
                 components.Dispose();
             }
+            if (disposing && m_originalImage != null)
+                m_originalImage.Dispose();
             base.Dispose(disposing);
         }
 

@@ -26,6 +26,7 @@ namespace welsalor
             if (pic == null || pic.Width < 200 || pic.Height < 200)
             {
                 if(pic != null) MessageBox.Show("File terlalu kecil");
+                pic?.Dispose();
                 Close();
                 return;
             }

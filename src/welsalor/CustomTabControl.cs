@@ -103,6 +103,9 @@ namespace welsalor
 				
 				m_tabs.Remove(tab);
 				tab.Click -= tab_Click;
+				// The next tab added is selected, as the first one was.
+				if (m_oldTabPage == tab)
+					m_oldTabPage = null;
 			}
 		}
 		

@@ -1137,6 +1137,7 @@ namespace welsalor
                 // compressed JPEG produced by ImageUtil.Compress.
                 lblAttachment.Text = ActiveTabChat.AttachmentText = "Gambar ukuran " + img.Width + " x " + img.Height;
                 ActiveTabChat.Attachment = new ChatAPI.Attachment(".jpg", ImageUtil.Compress(img, 1024));
+                img.Dispose();
                 pnlAttachment.Visible = true;
             }
         }

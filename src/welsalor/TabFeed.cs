@@ -32,6 +32,9 @@ namespace welsalor
             if (UpdateFeedNeeded(list))
             {
                 m_displayedFeeds = list;
+                // Disposing an item also takes it out of the panel.
+                while (pnlFeed.Controls.Count > 0)
+                    pnlFeed.Controls[0].Dispose();
                 pnlFeed.Controls.Clear();
 
                 foreach (var feed in list)

@@ -152,6 +152,7 @@ namespace welsalor
         {
             if (result == null)
             {
+                CloseProgress();
                 MessageBox.Show("Gagal mohon coba lagi kemudian");
                 return;
             }
@@ -263,17 +264,19 @@ namespace welsalor
 
         internal bool SubmitTrx(Product product, string period, string destination, string hpCustomer, long trxId = 0)
         {
-            TrxPinForm p = new TrxPinForm();
-            if (p.ShowDialog(this) == DialogResult.OK)
+            using (TrxPinForm p = new TrxPinForm())
             {
-                TrxData td = new TrxData(DateTime.Now);
-                td.TrxId = (trxId == 0) ? Util.UniqeId : trxId;
-                td.Destination = destination;
-                td.Price = product.Price.ToString();
-                td.TrxStatus = 1;
-                ShowProgress(td, 18000, "Transaksi sedang dalam proses, silahkan tunggu atau Cek Status melalui Data Trx");
-                ContactServer.Trx(td, string.IsNullOrEmpty(period) ? product.Code : product.Code + "." + period, p.Password, hpCustomer);
-                return true;
+                if (p.ShowDialog(this) == DialogResult.OK)
+                {
+                    TrxData td = new TrxData(DateTime.Now);
+                    td.TrxId = (trxId == 0) ? Util.UniqeId : trxId;
+                    td.Destination = destination;
+                    td.Price = product.Price.ToString();
+                    td.TrxStatus = 1;
+                    ShowProgress(td, 18000, "Transaksi sedang dalam proses, silahkan tunggu atau Cek Status melalui Data Trx");
+                    ContactServer.Trx(td, string.IsNullOrEmpty(period) ? product.Code : product.Code + "." + period, p.Password, hpCustomer);
+                    return true;
+                }
             }
             return false;
         }

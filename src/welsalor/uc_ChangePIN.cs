@@ -39,11 +39,13 @@ namespace welsalor
             if (form == null)
                 return;
 
-            TrxPinForm p = new TrxPinForm();
-            if (p.ShowDialog(form) == DialogResult.OK)
+            using (TrxPinForm p = new TrxPinForm())
             {
-                form.ShowProgress(null, 18000, null);
-                form.ContactServer.ChangePin(newPin, p.Password);
+                if (p.ShowDialog(form) == DialogResult.OK)
+                {
+                    form.ShowProgress(null, 18000, null);
+                    form.ContactServer.ChangePin(newPin, p.Password);
+                }
             }
         }
 

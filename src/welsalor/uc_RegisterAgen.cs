@@ -43,11 +43,13 @@ namespace welsalor
             if (form == null)
                 return;
 
-            TrxPinForm p = new TrxPinForm();
-            if (p.ShowDialog(form) == DialogResult.OK)
+            using (TrxPinForm p = new TrxPinForm())
             {
-                form.ContactServer.RegisterDownline(tbName.Text.Trim(), tbHp.Text.Trim(), tbAddress.Text.Trim(), tbPostalCode.Text.Trim(), p.Password);
-                Popup.Info("Pendaftaran " + tbName.Text.Trim() + " telah dikirim, jawaban akan masuk melalui Chat");
+                if (p.ShowDialog(form) == DialogResult.OK)
+                {
+                    form.ContactServer.RegisterDownline(tbName.Text.Trim(), tbHp.Text.Trim(), tbAddress.Text.Trim(), tbPostalCode.Text.Trim(), p.Password);
+                    Popup.Info("Pendaftaran " + tbName.Text.Trim() + " telah dikirim, jawaban akan masuk melalui Chat");
+                }
             }
         }
 

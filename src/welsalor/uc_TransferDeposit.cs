@@ -47,11 +47,13 @@ namespace welsalor
             if (form == null)
                 return;
 
-            TrxPinForm p = new TrxPinForm();
-            if (p.ShowDialog(form) == DialogResult.OK)
+            using (TrxPinForm p = new TrxPinForm())
             {
-                form.ShowProgress(null, 18000, null);
-                form.ContactServer.TransferDep(target, amount, p.Password);
+                if (p.ShowDialog(form) == DialogResult.OK)
+                {
+                    form.ShowProgress(null, 18000, null);
+                    form.ContactServer.TransferDep(target, amount, p.Password);
+                }
             }
         }
 
