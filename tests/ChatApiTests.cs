@@ -49,6 +49,9 @@ namespace Tests
             var loaded = DataStorage.FindContact("6281200000002");
             Assert.Equal("Budi", loaded.Name);
             Assert.True(DataStorage.BlockedContacts.Contains("6281200000003"));
+            var blocked = new Contact("6281200000003");
+            DataStorage.AddContact(blocked);
+            Assert.True(blocked.IsBlocked);
             Assert.Equal(3, DataStorage.Setting.FontSize);
             Assert.Equal("0", DataStorage.Setting.Read("NotifSound"));
 

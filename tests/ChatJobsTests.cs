@@ -128,6 +128,9 @@ namespace Tests
                 // Back the other way, the file lands beside the chat.
                 other.Send(CHAT, Id + "01", 7, (byte)0, "balik", ".jpg", bytes);
                 Pump(() => view.Contact.GetConversation().GetList().Any(c => c.Message == "balik" && File.ReadAllBytes(c.Attachment.FileName).SequenceEqual(bytes)));
+                // So does a file with no extension.
+                other.Send(CHAT, Id + "01", 8, (byte)0, "tanpa", "", bytes);
+                Pump(() => view.Contact.GetConversation().GetList().Any(c => c.Message == "tanpa" && File.Exists(c.Attachment.FileName)));
 
                 using (var f = File.Create(file + ".bin"))
                     f.SetLength(20L * 1024 * 1024 + 1);
@@ -219,6 +222,9 @@ namespace Tests
                         inactive = new Contact(Id + "08", "C");
                 foreach (Contact c in new[] { active, unchosen, inactive })
                     DataStorage.AddContact(c);
+                ActiveChat view = Show(active);
+                view.SendChat("hai");
+                int hai = IdOf(Read(other, CHAT)).Item2;
 
                 using (var form = new BroadcastForm())
                 {
@@ -230,11 +236,15 @@ namespace Tests
                     ((Button)form.Controls.Find("btnKirim", true)[0]).PerformClick();
                 }
 
-                ChatMessage copy = active.GetConversation().GetList().Single();
+                ChatMessage copy = active.GetConversation().GetList().Last();
                 Assert.Equal("🔊 Pesan Broadcast\r\n\r\nhalo semua", copy.Message);
                 Assert.Empty(unchosen.GetConversation().GetList());
                 Assert.Empty(inactive.GetConversation().GetList());
                 Assert.Equal((Id + "05", copy.MessageId), IdOf(Read(other, CHAT)));
+
+                // The open chat's earlier bubble still follows its ticks.
+                other.Send(NOTIFICATION, (byte)CHAT_READ, Id + "05", hai);
+                Pump(() => view.Controls.OfType<ChatNode>().Any(n => n.Properties.Chat.MessageId == hai && n.Properties.Chat.Status == CHAT_READ));
             }
         }
 

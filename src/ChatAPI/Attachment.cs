@@ -25,7 +25,8 @@ namespace ChatAPI {
             s.Extract(ref name);
             byte[] attachedContent = null;
             s.Extract(ref attachedContent);
-            if (string.IsNullOrEmpty(name)) {
+            // A file with no extension comes with an empty name and its bytes.
+            if (string.IsNullOrEmpty(name) && (attachedContent == null || attachedContent.Length == 0)) {
                 return Attachment.Empty;
             }
             return new Attachment(name, attachedContent);

@@ -325,6 +325,8 @@ namespace ChatAPI
                 return false;
 
             PrepareContactDirectory(contact);
+            // A contact blocked before, then removed, stays blocked when it comes back.
+            contact.IsBlocked = DataStorage.BlockedContacts.Contains(contact.ID);
             m_allContactsId.Add(contact.ID);
             m_allContacts.Add(contact);
 

@@ -24,6 +24,10 @@ namespace welsalor
         /// added first.
         /// </summary>
         int m_hiddenCount;
+        /// <summary>
+        /// The conversation whose chats m_all holds.
+        /// </summary>
+        Conversation m_conversation;
         Timer m_timer;
         Size m_lastSize;       
 
@@ -320,6 +324,14 @@ namespace welsalor
             SuspendLayout();
 
             var conversation = Contact.GetConversation();
+            // A closed conversation (a broadcast or a block closes it) comes back with new chat
+            // objects, so the entries of the old one are dropped.
+            if (conversation != m_conversation)
+            {
+                m_conversation = conversation;
+                DisposeNodes();
+                m_all.Clear();
+            }
             // Entering first lets the contact's unread chats join the list shown below.
             Contact.EnterConversation();
             var chatList = conversation.GetList();
@@ -354,15 +366,20 @@ namespace welsalor
             Contact.GetConversation().Clear();
 
             m_hiddenCount = 0;
+            DisposeNodes();
+            m_all.Clear();
+            Controls.Clear();
+
+            TabChat.Instance.RefreshListChat();
+        }
+
+        void DisposeNodes()
+        {
             // The shared text box leaves its bubble first, so disposing the bubbles spares it.
             ChatNode.DiscardEdit();
             foreach (var n in m_all)
                 if (n.Node != null)
                     n.Node.Dispose();
-            m_all.Clear();
-            Controls.Clear();
-
-            TabChat.Instance.RefreshListChat();
         }
 
         internal void Remove(ChatMessage chat)

@@ -165,7 +165,7 @@ namespace welsalor
 					chat.Message,
 					m_fonts[m_fontSize],
 					new Size(m_attachment == null ? cw - ICON_WIDTH : Math.Max(aSz.Width, 300), Int32.MaxValue),
-					TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak);
+					TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix);
 				
 				if (msgSz.Width > textWidth)
 					textWidth = msgSz.Width;
@@ -342,7 +342,7 @@ namespace welsalor
 				TextRenderer.DrawText(
 					g, chat.Message, m_fonts[m_fontSize], m_recMessage,
 					isSender ? Color.White : Color.Black,
-					TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak);
+					TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix);
 
 			if (cRect.IntersectsWith(m_recTime)) {
 				TextRenderer.DrawText(

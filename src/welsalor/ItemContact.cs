@@ -44,6 +44,7 @@ namespace welsalor
             ContactStatus.Size = new Size(300, 32);
             ContactStatus.TabIndex = 5;
             ContactStatus.Text = "Status";
+            ContactStatus.UseMnemonic = false;
             // 
             // ContactName
             // 

@@ -183,6 +183,11 @@ namespace welsalor
         internal void SetAdminInfo(string result)
         {
             CloseProgress();
+            if (result == null)
+            {
+                MessageBox.Show("Gagal mohon coba lagi kemudian");
+                return;
+            }
             TrxData td = new TrxData(DateTime.Now);
             td.TrxId = Util.UniqeId;
             td.Description = result;
