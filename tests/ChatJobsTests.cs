@@ -73,17 +73,7 @@ namespace Tests
         // Clicks the attach menu's item and picks the file in the dialog it opens.
         static void Attach(string item, string file)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
-                if (dialog == null)
-                    return;
-                timer.Dispose();
-                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                dialog.AcceptButton.PerformClick();
-            };
-            timer.Start();
+            AnswerFileDialog(file);
             ((ToolStripItem)typeof(TabChat).GetField(item, Hidden).GetValue(TabChat.Instance)).PerformClick();
         }
 

@@ -42,6 +42,24 @@ namespace Tests
         }
 
         /// <summary>
+        /// Picks the file in the next file dialog that opens.
+        /// </summary>
+        internal static void AnswerFileDialog(string file)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+        }
+
+        /// <summary>
         /// Opens the POS window's tab whose content is T, or the Administrasi item named item;
         /// returns the T.
         /// </summary>

@@ -59,7 +59,9 @@ namespace Tests
         {
             const string owner = "6281300000081";
             m_fixture.Activate(owner);
-            byte[] picture = ImageUtil.Compress(new Bitmap(240, 240), 480);
+            string photo = Path.Combine(m_root, "foto.jpg");
+            new Bitmap(900, 600).Save(photo, System.Drawing.Imaging.ImageFormat.Jpeg);
+            byte[] picture;
             using (var other = new ServerTests.Wire(m_fixture, "6281300000082"))
             {
                 other.Send(TypeHeader.CONTACT_SYNC, owner, string.Empty, 0);
@@ -75,9 +77,21 @@ namespace Tests
                 ProfileForm.CurrentContact = DataStorage.Owner;
                 (form = new ProfileForm()).Show();
                 Set(form, "txtStatus", "Sedang rapat");
-                // What the crop dialog leaves after its Save.
-                DataStorage.Owner.DP = new ImageData(picture);
-                form.updateDP = true;
+                // A JPEG photo (24-bit) picked, turned and saved in the crop dialog.
+                AnswerFileDialog(photo);
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += delegate
+                {
+                    var crop = Application.OpenForms.OfType<CropPictureForm>().FirstOrDefault(f => f.Visible);
+                    if (crop == null)
+                        return;
+                    timer.Dispose();
+                    Click(crop, "btnRotateLeft");
+                    Click(crop, "btnSave");
+                };
+                timer.Start();
+                Call(form, "BrowsePicture");
+                picture = DataStorage.Owner.DP.Data;
                 Click(form, "btnSimpan");
 
                 string id = null, status = null;

@@ -31,7 +31,10 @@ namespace welsalor
                 return;
             }
 
-            m_originalImage = pic;
+            // Kept as a 32-bit copy: libgdiplus crashes rotating a 24-bit picture (a JPEG photo) in
+            // place once it has been drawn.
+            m_originalImage = new Bitmap(pic);
+            pic.Dispose();
 
             SetImage();
         }
