@@ -121,6 +121,21 @@ namespace Tests
                 // So does a file with no extension.
                 other.Send(CHAT, Id + "01", 8, (byte)0, "tanpa", "", bytes);
                 Pump(() => view.Contact.GetConversation().GetList().Any(c => c.Message == "tanpa" && File.Exists(c.Attachment.FileName)));
+                // Right clicks on the own chat's text, on the incoming picture, then the text again:
+                // recall is offered on the own chat alone.
+                Pump(() => view.Controls.Count == 3);
+                var menus = new List<(bool, bool, bool)>();
+                foreach (string text in new[] { "foto", "balik", "foto" })
+                {
+                    ChatNode node = view.Controls.OfType<ChatNode>().Single(n => n.Properties.Chat.Message == text);
+                    var picture = (Rectangle)typeof(ChatNode).GetField("m_recAttachment", Hidden).GetValue(node);
+                    Cursor.Position = node.PointToScreen(text == "foto" ? Point.Empty : picture.Location + new Size(1, 1));
+                    typeof(ContextMenuStrip).GetMethod("SetSourceControl", Hidden).Invoke(node.ContextMenuStrip, new object[] { node });
+                    Call(node.ContextMenuStrip, "OnOpening", new System.ComponentModel.CancelEventArgs());
+                    ToolStripItemCollection items = node.ContextMenuStrip.Items;
+                    menus.Add((items[0].Available, items[1].Available, items[3].Enabled));
+                }
+                Assert.Equal(new[] { (true, false, true), (false, true, false), (true, false, true) }, menus);
 
                 using (var f = File.Create(file + ".bin"))
                     f.SetLength(20L * 1024 * 1024 + 1);

@@ -34,6 +34,7 @@ namespace welsalor
 				// px.
 				progress.Width = Math.Max(1, (int)(p * maxProgress.Width));
 			}
+			Invalidate();
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

@@ -116,13 +116,15 @@ namespace welsalor
 		
 		public void SelectTab(CustomTabPage tab) {
 			// m_oldTabPage changes only when a different tab is picked. Reselecting the current
-			// tab just sets Selected again.
+			// tab sets Selected and calls OnSelected again.
 			if (m_oldTabPage != null && m_oldTabPage != tab) {
 				m_oldTabPage.Selected = false;
 				m_oldTabPage = tab;
 			}
 			
 			tab.Selected = true;
+			if (OnSelected != null)
+				OnSelected(tab);
 		}
 		
 		protected override void Dispose(bool disposing)

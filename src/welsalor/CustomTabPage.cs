@@ -31,12 +31,8 @@ namespace welsalor
 				m_selected = value;
 				Content.Visible = value;
 				Invalidate();
-				if (value) {
+				if (value)
 					Content.BringToFront();
-					var owner = Parent as CustomTabControl;
-					if (owner != null && owner.OnSelected != null)
-						owner.OnSelected(this);
-				}
 			}
 		}
 		
