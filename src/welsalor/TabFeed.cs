@@ -35,7 +35,6 @@ namespace welsalor
                 // Disposing an item also takes it out of the panel.
                 while (pnlFeed.Controls.Count > 0)
                     pnlFeed.Controls[0].Dispose();
-                pnlFeed.Controls.Clear();
 
                 foreach (var feed in list)
                 {
