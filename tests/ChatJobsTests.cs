@@ -78,12 +78,16 @@ namespace Tests
         }
 
         // Clicks an item of the menu a right click on the chat's bubble opens.
-        static void Menu(ActiveChat view, ChatMessage chat, string item)
+        static void Menu(ActiveChat view, ChatMessage chat, string item) =>
+            RightClicked(view, chat).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+
+        // Names the chat's bubble as the source of the menu that a right click on it opens.
+        static ChatNode RightClicked(ActiveChat view, ChatMessage chat)
         {
             ChatNode node = view.Controls.OfType<ChatNode>().Single(n => n.Properties.Chat.MessageId == chat.MessageId);
             // Mono names the menu's source control on the right click itself.
             typeof(ContextMenuStrip).GetMethod("SetSourceControl", Hidden).Invoke(node.ContextMenuStrip, new object[] { node });
-            node.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+            return node;
         }
 
         static (string, int) IdOf(Deserializer d)
@@ -127,10 +131,9 @@ namespace Tests
                 var menus = new List<(bool, bool, bool)>();
                 foreach (string text in new[] { "foto", "balik", "foto" })
                 {
-                    ChatNode node = view.Controls.OfType<ChatNode>().Single(n => n.Properties.Chat.Message == text);
+                    ChatNode node = RightClicked(view, view.Contact.GetConversation().GetList().First(c => c.Message == text));
                     var picture = (Rectangle)typeof(ChatNode).GetField("m_recAttachment", Hidden).GetValue(node);
                     Cursor.Position = node.PointToScreen(text == "foto" ? Point.Empty : picture.Location + new Size(1, 1));
-                    typeof(ContextMenuStrip).GetMethod("SetSourceControl", Hidden).Invoke(node.ContextMenuStrip, new object[] { node });
                     Call(node.ContextMenuStrip, "OnOpening", new System.ComponentModel.CancelEventArgs());
                     ToolStripItemCollection items = node.ContextMenuStrip.Items;
                     menus.Add((items[0].Available, items[1].Available, items[3].Enabled));

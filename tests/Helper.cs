@@ -42,22 +42,31 @@ namespace Tests
         }
 
         /// <summary>
-        /// Picks the file in the next file dialog that opens.
+        /// Runs answer once on the next open form that which picks, as the form's dialog waits.
         /// </summary>
-        internal static void AnswerFileDialog(string file)
+        internal static void AnswerForm(Func<Form, bool> which, Action<Form> answer)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += delegate
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
-                if (dialog == null)
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(which);
+                if (form == null)
                     return;
                 timer.Dispose();
-                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                dialog.AcceptButton.PerformClick();
+                answer(form);
             };
             timer.Start();
         }
+
+        /// <summary>
+        /// Picks the file in the next file dialog that opens.
+        /// </summary>
+        internal static void AnswerFileDialog(string file) =>
+            AnswerForm(f => f.Modal && f.AcceptButton != null, dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                dialog.AcceptButton.PerformClick();
+            });
 
         /// <summary>
         /// Opens the POS window's tab whose content is T, or the Administrasi item named item;

@@ -79,17 +79,11 @@ namespace Tests
                 Set(form, "txtStatus", "Sedang rapat");
                 // A JPEG photo (24-bit) picked, turned and saved in the crop dialog.
                 AnswerFileDialog(photo);
-                var timer = new Timer { Interval = 50 };
-                timer.Tick += delegate
+                AnswerForm(f => f is CropPictureForm && f.Visible, crop =>
                 {
-                    var crop = Application.OpenForms.OfType<CropPictureForm>().FirstOrDefault(f => f.Visible);
-                    if (crop == null)
-                        return;
-                    timer.Dispose();
                     Click(crop, "btnRotateLeft");
                     Click(crop, "btnSave");
-                };
-                timer.Start();
+                });
                 Call(form, "BrowsePicture");
                 picture = DataStorage.Owner.DP.Data;
                 Click(form, "btnSimpan");
