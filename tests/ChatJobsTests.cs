@@ -293,7 +293,7 @@ namespace Tests
                 Network.RequestFriendsLastActivity();
                 Pump(() => contact.LastActivity != default(DateTime));
 
-                DataStorage.UnblockCotact(contact);
+                DataStorage.UnblockContact(contact);
                 // Unblocked, the contact is synced: the server answers with its status.
                 Pump(() => contact.Status == "Tersedia");
                 other.Send(CHAT, Id + "11", 2, (byte)0, "halo", string.Empty, Util.EmptyBytes);

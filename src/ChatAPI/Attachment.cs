@@ -13,7 +13,7 @@ namespace ChatAPI {
             if (content == null || content.Length == 0) {
                 FileName = Util.GuardValue(fileType);
             } else {
-                FileName = Path.Combine(DataStorage.PublicDataDir, Util.UniqeId.ToString() + fileType);
+                FileName = Path.Combine(DataStorage.PublicDataDir, Util.UniqueId.ToString() + fileType);
                 File.WriteAllBytes(FileName, content);
             }
         }

@@ -158,16 +158,16 @@ namespace ChatAPI {
             m_conversation = null;
         }
 
-        private Connector.TrxHistoryDB m_histoty;
+        private Connector.TrxHistoryDB m_history;
         public Connector.TrxHistoryDB GetHistory() {
-            if (m_histoty == null) {
+            if (m_history == null) {
                 var ldir = DataStorage.GetContactDir(ID);
                 if (!System.IO.Directory.Exists(ldir)) {
                     System.IO.Directory.CreateDirectory(ldir);
                 }
-                m_histoty = new Connector.TrxHistoryDB(System.IO.Path.Combine(ldir, "history.fdt"));
+                m_history = new Connector.TrxHistoryDB(System.IO.Path.Combine(ldir, "history.fdt"));
             }
-            return m_histoty;
+            return m_history;
         }
 
         // POS START ==========================================================

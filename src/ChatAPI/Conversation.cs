@@ -80,7 +80,7 @@ namespace ChatAPI
         /// </summary>
         public ChatMessage AddChat(string message, Attachment attachment)
         {
-            ChatMessage chat = new ChatMessage(Parent, ChatMessage.TypeChat.TEXT, (int)Util.UniqeId, message, attachment,
+            ChatMessage chat = new ChatMessage(Parent, ChatMessage.TypeChat.TEXT, (int)Util.UniqueId, message, attachment,
                                                DateTime.Now, Notification.CHAT_PENDING, ChatMessage.TypeDirection.OUT);
             m_chats.Add(chat);
             return chat;

@@ -439,7 +439,7 @@ namespace ChatAPI
             contact.IsBlocked = true;
         }
 
-        public static void UnblockCotact(Contact contact)
+        public static void UnblockContact(Contact contact)
         {
             int index = DataStorage.BlockedContacts.IndexOf(contact.ID);
             if (index >= 0)

@@ -60,7 +60,7 @@ namespace ChatAPI
         /// <summary>
         /// Strictly increasing over the process, from the clock's ticks.
         /// </summary>
-        public static long UniqeId
+        public static long UniqueId
         {
             get
             {

@@ -29,7 +29,7 @@ namespace welsalor
 			get { return m_headerHeight; }
 			set {
 				m_headerHeight = value;
-				RefreshtHeader();
+				RefreshHeader();
 			}
 		}
 		
@@ -47,7 +47,7 @@ namespace welsalor
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
-			RefreshtHeader();
+			RefreshHeader();
 		}
 		
 		/// <summary>
@@ -55,7 +55,7 @@ namespace welsalor
 		/// from the integer division stay unused; for example, 681 px over 2 tabs gives 340 px
 		/// each. The content panel fills everything below the header, less 2 px.
 		/// </summary>
-		public void RefreshtHeader() {
+		public void RefreshHeader() {
 			pnlContent.Height = Height - m_headerHeight - 2;
 			if (m_tabs.Count > 0) {
 				int width = Width / m_tabs.Count;

@@ -29,7 +29,7 @@ namespace welsalor
             m_pageChat = new CustomTabPage(tabChat.pnlLeft, Properties.Resources.ic_chat, "Chat");
             m_pageFeed = new CustomTabPage(tabFeed, Properties.Resources.ic_feed, "Feed");
             tabMain.Controls.AddRange(new Control[] { m_pageChat, m_pageFeed });
-            tabMain.RefreshtHeader();
+            tabMain.RefreshHeader();
         }
 
         internal void SelectedTabChat()

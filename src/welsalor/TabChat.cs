@@ -921,7 +921,7 @@ namespace welsalor
             var c = GetContactClick(sender);
             if (c.IsBlocked)
             {
-                ChatAPI.DataStorage.UnblockCotact(c);
+                ChatAPI.DataStorage.UnblockContact(c);
                 ChatAPI.Popup.Info("Blokir telah dibuka untuk " + c.Name + " ID " + c.ID);
                 RefreshListChat();
             }

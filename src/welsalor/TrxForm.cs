@@ -125,7 +125,7 @@ namespace welsalor
                     return;
 
                 td = new TrxData(DateTime.Now);
-                td.TrxId = Util.UniqeId;
+                td.TrxId = Util.UniqueId;
                 td.Description = result.Description;
                 dataTrx.Add(td);
             }
@@ -189,7 +189,7 @@ namespace welsalor
                 return;
             }
             TrxData td = new TrxData(DateTime.Now);
-            td.TrxId = Util.UniqeId;
+            td.TrxId = Util.UniqueId;
             td.Description = result;
             ContactServer.GetHistory().Add(td);
             ((uc_History)(object)TabDataTrx.Content).AddOrUpdate(td);
@@ -274,7 +274,7 @@ namespace welsalor
                 if (p.ShowDialog(this) == DialogResult.OK)
                 {
                     TrxData td = new TrxData(DateTime.Now);
-                    td.TrxId = (trxId == 0) ? Util.UniqeId : trxId;
+                    td.TrxId = (trxId == 0) ? Util.UniqueId : trxId;
                     td.Destination = destination;
                     td.Price = product.Price.ToString();
                     td.TrxStatus = 1;
@@ -364,7 +364,7 @@ namespace welsalor
             tabTrx.Controls.AddRange(new Control[] {
                 TabInfo, TabPrepaid, TabPostpaid, TabTicket, TabDataTrx, TabSetting
             });
-            tabTrx.RefreshtHeader();
+            tabTrx.RefreshHeader();
 
             tabTrx.OnSelected = tabTrx_Selected;
         }

@@ -51,7 +51,7 @@ namespace welsalor
                 if (p.ShowDialog(form) != DialogResult.OK)
                     return;
 
-                InqData = new InqData(Util.UniqeId, product,
+                InqData = new InqData(Util.UniqueId, product,
                     m_needPeriod ? (string)cbPeriod.SelectedItem : null,
                     destination,
                     m_needHpCustomer ? tbHpCustomer.Text.Trim() : null);

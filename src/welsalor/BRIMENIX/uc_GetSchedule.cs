@@ -139,7 +139,7 @@ namespace welsalor.BRIMENIX
                 string csv = dtGo.Value.Ticks.ToString() + "|" + src_st + "|" + dest_st + "|" + adult.ToString() + "|" + baby.ToString();
                 formTrx.ShowProgress(null, 24000, null);
                 // Each request gets a fresh id, replacing the earlier one.
-                m_trxId = Util.UniqeId;
+                m_trxId = Util.UniqueId;
                 // Schedule search and booking-code lookup differ only in the third argument: 1
                 // here, 3 for the code.
                 formTrx.ContactServer.Book(m_trxId, 1, 1, csv);
@@ -159,7 +159,7 @@ namespace welsalor.BRIMENIX
             if (formTrx != null)
             {
                 formTrx.ShowProgress(null, 24000, null);
-                m_trxId = Util.UniqeId;
+                m_trxId = Util.UniqueId;
                 formTrx.ContactServer.Book(m_trxId, 1, 3, bookingCode);
             }
         }
