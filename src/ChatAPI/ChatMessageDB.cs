@@ -189,17 +189,17 @@ namespace ChatAPI
             string status = null;
             byte[] dpData = null;
 
-            Notification fr = (Notification)type;
-            if (fr == Notification.USER_UPDATE_STATUS)
+            Notification feedType = (Notification)type;
+            if (feedType == Notification.USER_UPDATE_STATUS)
             {
                 if (!buf.Extract(ref status)) return null;
             }
-            else if (fr == Notification.USER_UPDATE_DP)
+            else if (feedType == Notification.USER_UPDATE_DP)
             {
                 if (!buf.Extract(ref dpData)) return null;
             }
 
-            return new Feed(contact, time, fr, status, dpData == null ? null : new ImageData(dpData));
+            return new Feed(contact, time, feedType, status, dpData == null ? null : new ImageData(dpData));
         }
     }
 }

@@ -73,7 +73,7 @@ namespace ChatAPI
         /// </summary>
         private static bool ActivationWaitTransmit(NSerializer buf)
         {
-            int max_time = 18;
+            int attempts = 18;
 
             while (true)
             {
@@ -82,7 +82,7 @@ namespace ChatAPI
                 if (Network.IsOnline)
                     break;
 
-                if (--max_time == 0)
+                if (--attempts == 0)
                     return false;
 
                 Thread.Sleep(500);
@@ -560,11 +560,11 @@ namespace ChatAPI
             // Walks backwards so that RemoveAt does not shift items not yet visited.
             for (int i = result.Count; --i >= 0; )
             {
-                Feed fr = result[i];
-                if (fr == null || m_allContactsId.IndexOf(fr.Contact.ID) < 0)
+                Feed feed = result[i];
+                if (feed == null || m_allContactsId.IndexOf(feed.Contact.ID) < 0)
                     result.RemoveAt(i);
-                else if (oldestItem == null || fr.Time < oldestItem.Time)
-                    oldestItem = fr;
+                else if (oldestItem == null || feed.Time < oldestItem.Time)
+                    oldestItem = feed;
             }
 
             return result;
@@ -842,8 +842,8 @@ namespace ChatAPI
             ChatMessage chat = UnprocessedIncomingChat[index];
             UnprocessedIncomingChat.RemoveAt(index);
 
-            ChatMessage foo = DataStorage.GetRecentChat(chat.Contact);
-            if (foo != null && foo.MessageId == messageId)
+            ChatMessage recent = DataStorage.GetRecentChat(chat.Contact);
+            if (recent != null && recent.MessageId == messageId)
             {
                 DataStorage.ClearRecentChat(chat.Contact);
                 if (OnUnprocessedIncomingChat != null)

@@ -57,26 +57,26 @@ namespace welsalor
 
                 if (items.Count > 0)
                 {
-                    List<Contact> ls = new List<Contact>();
+                    List<Contact> targets = new List<Contact>();
 
                     // CheckedItems holds the data-bound KeyValuePair entries, so each Key is the
                     // Contact itself; the Value is only the display name.
                     foreach (KeyValuePair<Contact, string> contact in items)
                     {
-                        ls.Add(contact.Key);
+                        targets.Add(contact.Key);
                     }
 
-                    DataStorage.Broadcast(text, this.att, ls);
-                    TabChat tp = TabChat.Instance;
+                    DataStorage.Broadcast(text, this.att, targets);
+                    TabChat tabChat = TabChat.Instance;
 
-                    if (tp != null && !tp.IsDisposed)
+                    if (tabChat != null && !tabChat.IsDisposed)
                     {
-                        if (tp.ActiveTabChat != null)
+                        if (tabChat.ActiveTabChat != null)
                         {
-                            tp.ActiveTabChat.PrepareConversation();
+                            tabChat.ActiveTabChat.PrepareConversation();
                         }
 
-                        tp.RefreshListChat();
+                        tabChat.RefreshListChat();
                     }
                 }
             }

@@ -34,9 +34,9 @@ namespace welsalor
 
         void clickHandler(object sender, EventArgs e)
         {
-            SettingHost se = ((ItemSettingCollection)Parent).Host;
-            se.SetContent(m_target);
-            se.Visible = true;
+            SettingHost host = ((ItemSettingCollection)Parent).Host;
+            host.SetContent(m_target);
+            host.Visible = true;
 
         }
 

@@ -872,21 +872,21 @@ namespace welsalor
         static ChatAPI.Contact GetContactClick(object sender)
         {
             var sourceControl = ((ContextMenuStrip)((ToolStripMenuItem)sender).Owner).SourceControl;
-            var list = sourceControl as ItemContact;
-            if (list == null)
-                list = (ItemContact)sourceControl.Parent;
+            var item = sourceControl as ItemContact;
+            if (item == null)
+                item = (ItemContact)sourceControl.Parent;
 
-            return list.Contact;
+            return item.Contact;
         }
 
         private void MenuContact_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             var sourceControl = ((ContextMenuStrip)sender).SourceControl;
-            var list = sourceControl as ItemContact;
-            if (list == null)
-                list = (ItemContact)sourceControl.Parent;
+            var item = sourceControl as ItemContact;
+            if (item == null)
+                item = (ItemContact)sourceControl.Parent;
 
-            var contact = list.Contact;
+            var contact = item.Contact;
             // One menu item toggles both ways, so its caption is chosen per contact each time the
             // menu opens.
             mnBlockContact.Text = contact.IsBlocked ? "Buka Blokir" : "Blokir Kontak";
@@ -977,20 +977,20 @@ namespace welsalor
         /// </summary>
         ActiveChat FindChat(ChatAPI.Contact c)
         {
-            foreach (var al in m_listChat)
+            foreach (var activeChat in m_listChat)
             {
-                if (c.ID == al.Contact.ID)
-                    return al;
+                if (c.ID == activeChat.Contact.ID)
+                    return activeChat;
             }
             return null;
         }
 
         internal void InvalidateAllConversation()
         {
-            foreach (var al in m_listChat) 
+            foreach (var activeChat in m_listChat) 
             {
-                if(al != null)
-                    al.InternalInvalidate(m_activeChat == al);
+                if(activeChat != null)
+                    activeChat.InternalInvalidate(m_activeChat == activeChat);
             }
             panelChat.Invalidate();
         }
@@ -1040,14 +1040,14 @@ namespace welsalor
 
             // show conversation for selected contact          
             pnlRight.Visible = true;
-            var al = FindChat(c);
-            if (al == null)
+            var activeChat = FindChat(c);
+            if (activeChat == null)
             {
-                al = new ActiveChat(c);
-                m_listChat.Add(al);
+                activeChat = new ActiveChat(c);
+                m_listChat.Add(activeChat);
             }
             
-            ActiveTabChat = al;
+            ActiveTabChat = activeChat;
         }
 
         private void pbSend_Click(object sender, EventArgs e)
@@ -1239,11 +1239,11 @@ namespace welsalor
                 Win32Native.Flash(MainForm.Instance);
         }
 
-        void OnFeed(ChatAPI.Feed contact)
+        void OnFeed(ChatAPI.Feed feed)
         {
             if (InvokeRequired)
             {
-                Invoke(new Action<ChatAPI.Feed>(OnFeed), contact);
+                Invoke(new Action<ChatAPI.Feed>(OnFeed), feed);
                 return;
             }
 
@@ -1255,8 +1255,8 @@ namespace welsalor
 
             // Feeds from POS server contacts also update their transaction window, with both flags
             // passed as false.
-            if (contact.Contact.IsServerPOS)
-                TrxForm.Get(contact.Contact, false, false);
+            if (feed.Contact.IsServerPOS)
+                TrxForm.Get(feed.Contact, false, false);
         }
 
         private void mnViewOwner_Click(object sender, EventArgs e)

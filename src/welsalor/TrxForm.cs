@@ -288,27 +288,25 @@ namespace welsalor
 
         internal static TrxForm Get(Contact contactSrv, bool createNew, bool show)
         {
-            List<TrxForm> ls = m_listTrxForm;
-
-            for (int i = 0; i < ls.Count; i++)
+            for (int i = 0; i < m_listTrxForm.Count; i++)
             {
-                TrxForm h = ls[i];
-                if (h.ContactServer.ID == contactSrv.ID)
+                TrxForm existing = m_listTrxForm[i];
+                if (existing.ContactServer.ID == contactSrv.ID)
                 {
                     if (show)
                     {
-                        if (!h.Visible)
+                        if (!existing.Visible)
                         {
-                            Win32Native.RestoreWindow(h);
+                            Win32Native.RestoreWindow(existing);
                         }
-                        else if (h.WindowState == FormWindowState.Minimized)
+                        else if (existing.WindowState == FormWindowState.Minimized)
                         {
-                            h.WindowState = FormWindowState.Normal;
+                            existing.WindowState = FormWindowState.Normal;
                         }
-                        h.Activate();
+                        existing.Activate();
                     }
-                    h.SetServerInfo(contactSrv);
-                    return h;
+                    existing.SetServerInfo(contactSrv);
+                    return existing;
                 }
             }
             if (!createNew)

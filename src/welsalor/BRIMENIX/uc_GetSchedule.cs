@@ -64,12 +64,12 @@ namespace welsalor.BRIMENIX
 
             // Passenger counts are read from the combo boxes when the reply arrives, not from when
             // the request was sent.
-            uc_Book bi = new uc_Book(m_trxId, data, Convert.ToInt32(cbAdult.SelectedItem), Convert.ToInt32(cbBaby.SelectedItem));
-            bi.Dock = DockStyle.Fill;
-            FindForm().Controls.Add(bi);
+            uc_Book book = new uc_Book(m_trxId, data, Convert.ToInt32(cbAdult.SelectedItem), Convert.ToInt32(cbBaby.SelectedItem));
+            book.Dock = DockStyle.Fill;
+            FindForm().Controls.Add(book);
             // The new screen goes in front so it covers this one.
-            bi.BringToFront();
-            return bi;
+            book.BringToFront();
+            return book;
         }
 
         private void cbSrcCity_SelectedIndexChanged(object sender, EventArgs e)
