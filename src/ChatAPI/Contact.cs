@@ -175,59 +175,59 @@ namespace ChatAPI {
         public delegate void OnAgenInfoDelegate(Contact contact, Connector.Agen result);
         public static OnAgenInfoDelegate OnAgenInfo;
         public void AgenInfo() {
-            SendPos((byte)5, null, 9000);
+            SendPos(5, null, 9000);
         }
 
         public delegate void OnChangePinDelegate(Contact contact, int result);
         public static OnChangePinDelegate OnChangePin;
         public void ChangePin(string newPin, string oldPin) {
-            SendPos((byte)6, new[] { newPin, oldPin }, 18000);
+            SendPos(6, new[] { newPin, oldPin }, 18000);
         }
 
         public delegate void OnGetProductDelegate(Contact contact, Connector.Product[] result);
         public static OnGetProductDelegate OnGetProduk;
         public void GetProduct() {
-            SendPos((byte)26, null, 9000);
+            SendPos(26, null, 9000);
         }
 
         public delegate void OnTrxDelegate(Contact contact, Connector.TrxResult result);
         public static OnTrxDelegate OnTrx;
         public void Trx(Connector.TrxData trx, string productCode, string pin, string hpCustomer) {
-            SendPos((byte)27, new[] { trx.TrxId.ToString(), productCode, trx.Destination, pin, hpCustomer }, 18000);
+            SendPos(27, new[] { trx.TrxId.ToString(), productCode, trx.Destination, pin, hpCustomer }, 18000);
         }
 
         public void CheckStatus(Connector.TrxData trx) {
-            SendPos((byte)28, new[] { trx.TrxId.ToString(), trx.Date.Ticks.ToString() }, 9000);
+            SendPos(28, new[] { trx.TrxId.ToString(), trx.Date.Ticks.ToString() }, 9000);
         }
 
         public delegate void OnCheckBillDelegate(Contact contact, Connector.TrxResult result);
         public static OnCheckBillDelegate OnCheckBill;
         public void CheckBill(Connector.InqData inq, string pin) {
-            SendPos((byte)29, new[] { string.IsNullOrEmpty(inq.Period) ? inq.Product.Code : inq.Product.Code + "." + inq.Period, inq.Destination, pin, inq.TrxId.ToString() }, 18000);
+            SendPos(29, new[] { string.IsNullOrEmpty(inq.Period) ? inq.Product.Code : inq.Product.Code + "." + inq.Period, inq.Destination, pin, inq.TrxId.ToString() }, 18000);
         }
 
         public delegate void OnAdminInfoDelegate(Contact contact, string result);
         public static OnAdminInfoDelegate OnAdminInfo;
         public void TransferDep(string target, string amount, string pin) {
-            SendPos((byte)30, new[] { target, amount, pin }, 18000);
+            SendPos(30, new[] { target, amount, pin }, 18000);
         }
         
         public void RequestTicket(string amount, string pin) {
-            SendPos((byte)31, new[] { amount, pin }, 18000);
+            SendPos(31, new[] { amount, pin }, 18000);
         }
 
         public void SetActive(string target, bool active, string pin) {
-            SendPos((byte)32, new[] { target, active ? "1" : "0", pin }, 18000);
+            SendPos(32, new[] { target, active ? "1" : "0", pin }, 18000);
         }
 
         public void RegisterDownline(string name, string hp, string address, string postalCode, string pin) {
-            SendPos((byte)33, new[] { name, hp, address, postalCode, pin }, 18000);
+            SendPos(33, new[] { name, hp, address, postalCode, pin }, 18000);
         }
 
         public delegate void OnBookDelegate(Contact contact, Connector.BookResult result);
         public static OnBookDelegate OnBook;
         public void Book(long trxId, int vendorType, int bookType, string data) {
-            SendPos((byte)45, new[] { trxId.ToString(), vendorType.ToString(), bookType.ToString(), data }, 24000);
+            SendPos(45, new[] { trxId.ToString(), vendorType.ToString(), bookType.ToString(), data }, 24000);
         }
 
         private void SendPos(byte type, string[] data, int timeOut) {

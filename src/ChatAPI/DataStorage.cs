@@ -133,7 +133,7 @@ namespace ChatAPI
                 bool reachable = ActivationTestServerResponse();
 
                 if (reachable)
-                    Network.Transmit(CreateActivationRequest(ownerID, (byte)0), null);
+                    Network.Transmit(CreateActivationRequest(ownerID, 0), null);
 
                 onComplete(reachable);
             });
@@ -877,7 +877,7 @@ namespace ChatAPI
 
             buf.Add(contact.ID);
             buf.Add(contact.Status);
-            buf.Add(contact.DP == null ? (int)0 : contact.DP.Hash);
+            buf.Add(contact.DP == null ? 0 : contact.DP.Hash);
         }
 
         public static void SyncAllContact()

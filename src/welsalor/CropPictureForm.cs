@@ -45,8 +45,8 @@ namespace welsalor
 
             // Fits the picture into panel1 keeping its aspect ratio. With the 828×524 panel, a
             // 1000×500 image gives 828×414 and a 600×800 image gives 393×524.
-            double imageRatio = (double)pic.Width/(double)pic.Height;
-            double panelRatio = (double)panel1.Width/(double)panel1.Height;
+            double imageRatio = (double)pic.Width/pic.Height;
+            double panelRatio = (double)panel1.Width/panel1.Height;
             Size size = imageRatio < panelRatio
                 ? new Size((int) (panel1.Height*imageRatio), panel1.Height)
                 : new Size(panel1.Width, (int) (panel1.Width/imageRatio));

@@ -67,7 +67,7 @@ namespace welsalor
 
         internal void SetServerInfo(Contact contactSrv)
         {
-            ((uc_AgenInfo)(object)TabInfo.Content).SetServerInfo(contactSrv);
+            ((uc_AgenInfo)TabInfo.Content).SetServerInfo(contactSrv);
         }
 
         internal void SetAgenInfo(Agen a)
@@ -78,7 +78,7 @@ namespace welsalor
             if (!string.IsNullOrEmpty(a.AdditionalMessage))
                 CloseProgress();
 
-            ((uc_AgenInfo)(object)TabInfo.Content).SetAgenInfo(ContactServer, a);
+            ((uc_AgenInfo)TabInfo.Content).SetAgenInfo(ContactServer, a);
         }
 
         internal void SetTrxSent()
@@ -91,7 +91,7 @@ namespace welsalor
                 if (dataTrx.FindTrxIndexById(td.TrxId) < 0)
                 {
                     dataTrx.Add(td);
-                    ((uc_History)(object)TabDataTrx.Content).AddOrUpdate(td);
+                    ((uc_History)TabDataTrx.Content).AddOrUpdate(td);
                 }
             }
         }
@@ -102,8 +102,8 @@ namespace welsalor
                 return;
 
             TypeProduct.Populate(arrayProduk);
-            ((uc_TrxPrepaid)(object)TabPrepaid.Content).SetProduct(TypeProduct.Prepaid);
-            ((uc_TrxPostpaid)(object)TabPostpaid.Content).SetProduct(TypeProduct.Postpaid);
+            ((uc_TrxPrepaid)TabPrepaid.Content).SetProduct(TypeProduct.Prepaid);
+            ((uc_TrxPostpaid)TabPostpaid.Content).SetProduct(TypeProduct.Postpaid);
         }
 
         internal void SetTrx(TrxResult result)
@@ -136,7 +136,7 @@ namespace welsalor
 
                 dataTrx.Update(result);
             }
-            ((uc_History)(object)TabDataTrx.Content).AddOrUpdate(td);
+            ((uc_History)TabDataTrx.Content).AddOrUpdate(td);
 
             if (td.IsStrukAvailable)
             {
@@ -165,13 +165,13 @@ namespace welsalor
             }
             else
             {
-                ((uc_Ticket)(object)TabTicket.Content).SetBook(result);
+                ((uc_Ticket)TabTicket.Content).SetBook(result);
             }
         }
 
         internal void TerminateSessionBRIMENIX()
         {
-            ((uc_Ticket)(object)TabTicket.Content).TerminateSessionBRIMENIX();
+            ((uc_Ticket)TabTicket.Content).TerminateSessionBRIMENIX();
         }
 
         internal void ShowTransferDeposit(string target)
@@ -192,7 +192,7 @@ namespace welsalor
             td.TrxId = Util.UniqueId;
             td.Description = result;
             ContactServer.GetHistory().Add(td);
-            ((uc_History)(object)TabDataTrx.Content).AddOrUpdate(td);
+            ((uc_History)TabDataTrx.Content).AddOrUpdate(td);
 
             MessageBox.Show(result);
 
@@ -200,7 +200,7 @@ namespace welsalor
 
         internal void SetCheckBill(TrxResult result)
         {
-            if (result != null && result.TrxId != ((uc_TrxPostpaid)(object)TabPostpaid.Content).InqData.TrxId)
+            if (result != null && result.TrxId != ((uc_TrxPostpaid)TabPostpaid.Content).InqData.TrxId)
                 return;
 
             CloseProgress();
@@ -234,7 +234,7 @@ namespace welsalor
                         TabPostpaid.Content.Controls.Add(ch);
                     }
                     ch.BringToFront();
-                    ch.SetContent(((uc_TrxPostpaid)(object)TabPostpaid.Content).InqData, content);
+                    ch.SetContent(((uc_TrxPostpaid)TabPostpaid.Content).InqData, content);
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace welsalor
             TabPrepaid = new CustomTabPage(new uc_TrxPrepaid(), welsalor.Properties.Resources.trx_purchase, "Pembelian");
             TabPostpaid = new CustomTabPage(new uc_TrxPostpaid(), welsalor.Properties.Resources.trx_payment, "Pembayaran");
             TabDataTrx = new CustomTabPage(new uc_History(), welsalor.Properties.Resources.trx_data, "Data Trx");
-            ((uc_History)(object)TabDataTrx.Content).ContactServer = ContactServer;
+            ((uc_History)TabDataTrx.Content).ContactServer = ContactServer;
             TabTicket = new CustomTabPage(new uc_Ticket(), welsalor.Properties.Resources.trx_order, "Tiket");
 
 
