@@ -77,9 +77,10 @@ namespace Tests
                 ProfileForm.CurrentContact = DataStorage.Owner;
                 (form = new ProfileForm()).Show();
                 Set(form, "txtStatus", "Sedang rapat");
-                // A JPEG photo (24-bit) picked, turned and saved in the crop dialog.
+                // A JPEG photo (24-bit) picked, turned and saved in the crop dialog, once it shows
+                // the picture: the dialog is visible while its file dialog is still open.
                 AnswerFileDialog(photo);
-                AnswerForm(f => f is CropPictureForm && f.Visible, crop =>
+                AnswerForm(f => f is CropPictureForm && Find<PictureCrop>(f, "picCrop").Image != null, crop =>
                 {
                     Click(crop, "btnRotateLeft");
                     Click(crop, "btnSave");
