@@ -640,7 +640,7 @@ namespace ChatAPI
 
             // Runs for every success reply, even an unchanged one. SyncAllContact limits itself to
             // once per two minutes.
-            if (status == 0 || status == LoginStatus.SUCCESS_BUT_OBSOLETE)
+            if (status == LoginStatus.SUCCESS || status == LoginStatus.SUCCESS_BUT_OBSOLETE)
             {
                 Network.StartService();
                 DataStorage.SyncAllContact();

@@ -55,7 +55,7 @@ namespace ChatAPI
         /// </summary>
         private static Image ToCircleBitmap(Image image)
         {
-            int diameter = 250 * 2;
+            int diameter = 500;
             Bitmap result = new Bitmap(image.Width, image.Height);
 
             GraphicsPath path = new GraphicsPath();

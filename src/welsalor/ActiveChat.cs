@@ -99,7 +99,7 @@ namespace welsalor
             {
                 // Height 0 leaves the height unbounded. Width 400 gives 372; anything under 176
                 // gives 148.
-                return new Size(Math.Max(Width - 28, 148), 0);
+                return new Size(Math.Max(Width - 28, ChatNode.MIN_WIDTH), 0);
             }
         }
 
