@@ -136,7 +136,7 @@ namespace welsalor
         /// <summary>
         /// Contact must be set, because the parameterless constructor leaves it null.
         /// </summary>
-        public void Update()
+        public void UpdateContact()
         {
             ContactDP.Image = Contact.DP != null ? Contact.DP.Image : Contact.IsServerPOS ? ImageUtil.DPDefaultServer : ImageUtil.DPDefault;
             ContactName.Text = Contact.Name;

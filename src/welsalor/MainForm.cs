@@ -32,7 +32,7 @@ namespace welsalor
             tabMain.RefreshHeader();
         }
 
-        internal void SelectedTabChat()
+        internal void SelectTabChat()
         {
             tabMain.SelectTab(m_pageChat);
         }

@@ -732,7 +732,7 @@ namespace welsalor
                     item = new ItemContact(chat.Contact);
                     item.Setup(ItemContact_Click, MenuContact);
                 }
-                item.Update();
+                item.UpdateContact();
                 item.UpdateStatus(chat);
                 items[itemIdx] = item;
                 itemIdx++;
@@ -746,7 +746,7 @@ namespace welsalor
                     item = new ItemContact(contact);
                     item.Setup(ItemContact_Click, MenuContact);
                 }
-                item.Update();
+                item.UpdateContact();
                 item.UpdateStatus(contact.Status);
                 items[itemIdx] = item;
 
@@ -1035,7 +1035,7 @@ namespace welsalor
 
             // switch to chat tab, if we're not currently there
             if (pnlLeft.Parent != this)
-                MainForm.Instance.SelectedTabChat();
+                MainForm.Instance.SelectTabChat();
                        
 
             // show conversation for selected contact          

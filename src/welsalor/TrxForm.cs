@@ -261,7 +261,7 @@ namespace welsalor
                 ContactServer.AgenInfo();
         }
 
-        private void GetProductFM()
+        private void GetProduct()
         {
             if (CanRequest(60000, ref m_lastGetProduk))
                 ContactServer.GetProduct();
@@ -371,7 +371,7 @@ namespace welsalor
         {
             base.OnLoad(e);
             GetAgenInfo();
-            GetProductFM();
+            GetProduct();
         }
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
@@ -389,7 +389,7 @@ namespace welsalor
             }
             else if (tab == TabPrepaid || tab == TabPostpaid)
             {
-                GetProductFM();
+                GetProduct();
             }
         }
 
