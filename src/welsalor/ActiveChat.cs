@@ -9,15 +9,15 @@ namespace welsalor
     // custom flow layout panel because we need some additional methods
     class ActiveChat : FlowLayoutPanel
     {
-        /// <summary>
-        /// Entries are in conversation order, oldest first. Indexes below m_hiddenCount have no
-        /// control added yet; the rest are added and shown.
-        /// </summary>
         internal readonly Contact Contact;
         internal Attachment Attachment;
         internal string AttachmentText;
         internal string LastChatText;
 
+        /// <summary>
+        /// Entries are in conversation order, oldest first. Indexes below m_hiddenCount have no
+        /// control added yet; the rest are added and shown.
+        /// </summary>
         readonly List<ChatNode.NodeProperties> m_all;
         /// <summary>
         /// The rendered range is always the top end of m_all, so the newest messages are the ones
@@ -130,7 +130,7 @@ namespace welsalor
                 distanceFromBottom = vscroll.Maximum - vscroll.Value;
 
             int height = 0;
-            int heightMax = Height * 5 / 4; // 20% more
+            int heightMax = Height * 5 / 4; // 25% more
 
             while (m_hiddenCount > 0 && height < heightMax)
             {
