@@ -6,13 +6,13 @@ namespace ChatAPI
     {
         public static bool IsDefined(byte value)
         {
-            return Array.IndexOf(m_hash, value) >= 0;
+            return Array.IndexOf(m_values, value) >= 0;
         }
 
         /// <summary>
         /// The cast succeeds only when E is backed by byte. Any other enum makes type
         /// initialization throw.
         /// </summary>
-        private static byte[] m_hash = (byte[])Enum.GetValues(typeof(E));
+        private static byte[] m_values = (byte[])Enum.GetValues(typeof(E));
     }
 }

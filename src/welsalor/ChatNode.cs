@@ -22,8 +22,8 @@ namespace welsalor
 		
 		private static Font m_timeFont;
 		
-		private const int BALOON_DEPTH = 12;
-		private const int BALOON_MARGIN = 4;
+		private const int BALLOON_DEPTH = 12;
+		private const int BALLOON_MARGIN = 4;
 		private const int ICON_WIDTH = 20;
 		private const int ICON_HEIGHT = 20;
 		private const int TEXT_MIN_WIDTH = 128;
@@ -176,8 +176,8 @@ namespace welsalor
 			
 			// Incoming bubbles start after the 12 px tail on the left. Outgoing ones keep their
 			// tail on the right.
-			int x = isSender ? BALOON_MARGIN : BALOON_MARGIN + BALOON_DEPTH;
-			int y = BALOON_MARGIN;
+			int x = isSender ? BALLOON_MARGIN : BALLOON_MARGIN + BALLOON_DEPTH;
+			int y = BALLOON_MARGIN;
 			
 			if (m_attachment != null) {
 				// Incoming attachments are right-aligned inside the text area.
@@ -211,7 +211,7 @@ namespace welsalor
 			textWidth += ICON_WIDTH;
 			// 24 px row for the time and status icons.
 			y += 24;
-			SetupBaloon(5, textWidth, y);
+			SetupBalloon(5, textWidth, y);
 			Size = new Size(textWidth, y);
 		}
 		
@@ -266,7 +266,7 @@ namespace welsalor
 		/// Builds the bubble outline for a w by h control. Outgoing bubbles point their tail at the
 		/// top-right. Incoming ones point it at the top-left, with the body offset 10 px.
 		/// </summary>
-		private void SetupBaloon(int radius, int w, int h) {
+		private void SetupBalloon(int radius, int w, int h) {
 			if (m_path != null)
 				m_path.Dispose();
 			var path = m_path = new GraphicsPath();
